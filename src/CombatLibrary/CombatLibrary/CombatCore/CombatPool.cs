@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+
+namespace CombatLibrary.CombatLibrary.CombatCore
+{
+    public class CombatPool<T> where T : new()
+    {
+        List<T> allPool = new List<T>();
+        public int count = 1000;
+        HashSet<int> _map = new HashSet<int>();
+
+        public T Get()
+        {
+            if (allPool.Count > 0)
+            {
+                // Taking from the front shifts the whole list, so Get costs time proportional to
+                // the pool size.
+                var item = allPool[0];
+                allPool.RemoveAt(0);
+                // Pooled items are tracked by hash code, so two distinct items with equal hashes
+                // count as one.
+                var key = item.GetHashCode();
+                _map.Remove(key);
+                return item;
+            }
+            return new T();
+        }
+
+        public void Clear()
+        {
+            allPool.Clear();
+            _map.Clear();
+        }
+
+        public void Recycle(T a)
+        {
+            if (a != null)
+            {
+                var key = a.GetHashCode();
+                // Once more than 1000 items are stored, further recycled items are dropped; the
+                // count field is not consulted.
+                if (_map.Count > 1000)
+                {
+                    return;
+                }
+                // Recycling the same item twice is ignored, so it cannot be handed out twice.
+                if (_map.Contains(key))
+                {
+                    return;
+                }
+                allPool.Add(a);
+                _map.Add(key);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Core.Utility.Event;
+
+namespace Core.Event.Event
+{
+    public class RefreshFullEventData:EventDataBasic<RefreshFullEventData>
+    {
+        public bool isFullShow;
+    }
+}

@@ -1,0 +1,636 @@
+using System;
+using System.Collections.Generic;
+using Core.Tool;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.UI;
+using Utility;
+
+namespace Core.UI.UTool.UITween
+{
+    /// <summary>
+    /// One named animation. allTargets[i] is the target of TweenAssetInfo.allTweenInfo[i], so both
+    /// lists must have the same length and order.
+    /// </summary>
+    [System.Serializable]
+    public class TweenAssetGrpupInfo
+    {
+        [HideInInspector]
+        public bool Foldout;
+
+        public List<UnityEngine.Object> allTargets = new List<UnityEngine.Object>();
+
+        public bool TargetFoldout = true;
+
+        public bool isActive;
+
+        public string animName;
+
+        /// <summary>
+        /// 是否循环
+        /// </summary>
+        public bool isLoop;
+
+        public TweenAssetInfo TweenAssetInfo;
+
+        public void StartPlay(UITweenController uITweenController)
+        {
+            if (TweenAssetInfo == null)
+            {
+                return;
+            }
+
+            // maxDuration is the latest end, delay plus duration, across all entries. It sets the
+            // loop length in PlayTween.
+            maxDuration = 0;
+            for (var i = 0; i < TweenAssetInfo.allTweenInfo.Count; i++)
+            {
+                var tweenEntity = TweenAssetInfo.allTweenInfo[i];
+                if (tweenEntity.duration + tweenEntity.delay > maxDuration)
+                {
+                    maxDuration = tweenEntity.duration + tweenEntity.delay;
+                }
+
+                // Prepare has to run before Rest and Play so each tween's delay, duration and
+                // 1/duration step are set.
+                tweenEntity.Prepare();
+
+                // Puts each target in its starting state before time starts again at 0.
+                tweenEntity.Rest(uITweenController, allTargets[i]);
+            }
+
+            isUpdate = true;
+            currTime = 0;
+        }
+
+        public float maxDuration;
+
+        public bool isUpdate;
+
+        [HideInInspector]
+        public float currTime;
+
+        /// <summary>
+        /// Recomputes only the length without resetting targets, the same loop as in StartPlay.
+        /// </summary>
+        public void SetMaxTime()
+        {
+            maxDuration = 0;
+            if (TweenAssetInfo == null)
+            {
+                return;
+            }
+
+            for (var i = 0; i < TweenAssetInfo.allTweenInfo.Count; i++)
+            {
+                var tweenEntity = TweenAssetInfo.allTweenInfo[i];
+                if (tweenEntity.duration + tweenEntity.delay > maxDuration)
+                {
+                    maxDuration = tweenEntity.duration + tweenEntity.delay;
+                }
+            }
+        }
+
+        public void JumpToTime(UITweenController UITweenController, float t)
+        {
+            if (TweenAssetInfo == null)
+            {
+                return;
+            }
+
+            for (var i = 0; i < TweenAssetInfo.allTweenInfo.Count; i++)
+            {
+                // Prepare runs on every jump, so edits to delay or duration take effect
+                // immediately.
+                TweenAssetInfo.allTweenInfo[i].Prepare();
+            }
+
+            // Fall back is on, so targets whose delay has not yet passed go back to their start
+            // state.
+            PlayTween(UITweenController, t, true);
+        }
+
+        public void PlayTween(UITweenController UITweenController, float t, bool isFallBack)
+        {
+            if (TweenAssetInfo == null)
+            {
+                return;
+            }
+
+            // Wraps time into one cycle. With maxDuration 2 and t 5.5, t becomes 1.5. maxDuration
+            // must be set by StartPlay or SetMaxTime first, or the result is NaN.
+            if (isLoop)
+            {
+                t %= maxDuration;
+            }
+
+            for (var i = 0; i < TweenAssetInfo.allTweenInfo.Count; i++)
+            {
+                TweenAssetInfo.allTweenInfo[i].Play(UITweenController, allTargets[i], t, isFallBack);
+            }
+        }
+    }
+
+    public class TweenAssetInfo : ScriptableObject
+    {
+        public List<TweenEntity> allTweenInfo = new List<TweenEntity>();
+    }
+
+    /// <summary>
+    /// Holds every tween kind, but only the one chosen by TweenType runs. The others may be null.
+    /// </summary>
+    [System.Serializable]
+    public class TweenEntity
+    {
+        public bool Foldout;
+
+        public TweenType TweenType;
+
+        public float duration;
+
+        public float delay;
+
+        [CanBeNull]
+        public TweenTransform TweenBasic;
+
+        [CanBeNull]
+        public TweenCanvasGroup TweenCanvasGroup;
+
+        [CanBeNull]
+        public TweenGraphic TweenGraphic;
+
+        [CanBeNull]
+        public TweenPlayFx TweenPlayFx;
+
+        /// <summary>
+        /// Clears all tween slots, including the active one.
+        /// </summary>
+        public void Claer()
+        {
+            TweenBasic = null;
+            TweenCanvasGroup = null;
+            TweenGraphic = null;
+            TweenPlayFx = null;
+        }
+
+        [HideInInspector]
+        public Map<TweenType, TweenBasic> Map = new Map<TweenType, TweenBasic>();
+
+        /// <summary>
+        /// The target is handed on as a plain Object, and each tween kind resolves its own
+        /// component from it.
+        /// </summary>
+        public void Play(UITweenController UITweenController,UnityEngine.Object RectTransform, float allTime, bool isFallBack)
+        {
+            switch (TweenType)
+            {
+                case TweenType.RectTransform:
+                    TweenBasic?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    break;
+
+                case TweenType.CanvasGroup:
+                    TweenCanvasGroup?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    break;
+
+                case TweenType.Graphic:
+                    TweenGraphic?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    break;
+                case TweenType.PlayFx:
+                    TweenPlayFx?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    break;
+            }
+        }
+
+        public void Rest(UITweenController uITweenController, UnityEngine.Object RectTransform)
+        {
+            switch (TweenType)
+            {
+                case TweenType.RectTransform:
+                    TweenBasic?.Rest(uITweenController, RectTransform);
+                    break;
+
+                case TweenType.CanvasGroup:
+                    TweenCanvasGroup?.Rest(uITweenController, RectTransform);
+                    break;
+
+                case TweenType.Graphic:
+                    TweenGraphic?.Rest(uITweenController, RectTransform);
+                    break;
+                case TweenType.PlayFx:
+                    TweenPlayFx?.Rest(uITweenController, RectTransform);
+                    break;
+            }
+        }
+
+        public void Prepare()
+        {
+            switch (TweenType)
+            {
+                case TweenType.RectTransform:
+                    TweenBasic?.Prepare(delay, duration);
+                    break;
+
+                case TweenType.CanvasGroup:
+                    TweenCanvasGroup?.Prepare(delay, duration);
+                    break;
+
+                case TweenType.Graphic:
+                    TweenGraphic?.Prepare(delay, duration);
+                    break;
+                case TweenType.PlayFx:
+                    TweenPlayFx?.Prepare(delay, duration);
+                    break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Base for keyframed tweens. Time is measured from the start of the group, and delay moves the
+    /// tween's zero point.
+    /// </summary>
+    [System.Serializable]
+    public abstract class TweenBasic : IDisposable
+    {
+        public bool Foldout;
+
+        public float duration;
+
+        public float delay;
+
+        public float currSchedule;
+
+        protected float _addTime;
+
+        public void Play(UITweenController uiTweenController,UnityEngine.Object RectTransform, float allTime, bool isFallBack)
+        {
+            // Before the delay passes, the tween does nothing. With fall back on, it also resets
+            // to its start state, which makes scrubbing backwards work.
+            if (allTime < delay)
+            {
+                if (isFallBack)
+                {
+                    Rest(uiTweenController,RectTransform);
+                }
+
+                return;
+            }
+
+            ProPlay(uiTweenController,RectTransform, allTime - delay);
+        }
+
+        protected virtual void ProPlay(UITweenController uiTweenController,UnityEngine.Object RectTransform, float allTime)
+        {
+        }
+
+        public void Rest(UITweenController uiTweenController, UnityEngine.Object RectTransform)
+        {
+            ProRest(uiTweenController,RectTransform);
+        }
+
+        protected virtual void ProRest(UITweenController uiTweenController, UnityEngine.Object RectTransform)
+        {
+        }
+
+        protected TweenBasic()
+        {
+
+        }
+
+        public void Prepare(float delay, float duration)
+        {
+            this.delay = delay;
+            this.duration = duration;
+            // Precomputed step, so progress is allTime times _addTime. A duration of 0 gives
+            // infinity, so progress clamps to 1 at once.
+            _addTime = 1.0f / duration;
+        }
+
+        public void Dispose()
+        {
+            ProDispose();
+        }
+
+        protected void ProDispose()
+        {
+
+        }
+    }
+
+    public class TweenCacheDataBasic
+    {
+
+    }
+
+    /// <summary>
+    /// State kept per controller, so one shared asset can play on several controllers without
+    /// mixing up whether effects have started.
+    /// </summary>
+    public class TweenPlayFxCacheData: TweenCacheDataBasic
+    {
+        public bool isPalyFx;
+    }
+
+    /// <summary>
+    /// 动画元素
+    /// </summary>
+    [System.Serializable]
+    public class TweenRectTransformInfo
+    {
+        public TweenRectTransformType TweenRectTransformType;
+
+        public TweenLerpType TweenLerpType;
+
+        public Vector3 Start;
+
+        public Vector3 End;
+
+        public AnimationCurve startX = new AnimationCurve();
+
+        public AnimationCurve startY = new AnimationCurve();
+
+        public AnimationCurve startZ = new AnimationCurve();
+
+        /// <summary>
+        /// 当前进度
+        /// </summary>
+        /// <param name="rectTransform"></param>
+        public void Play(RectTransform rectTransform, float t)
+        {
+            // t is used as given, with no clamp here. Default interpolation clamps itself; curves
+            // are evaluated as they stand.
+            switch (TweenLerpType)
+            {
+                case TweenLerpType.Default:
+                    var v3 = Vector3.Lerp(Start, End, t);
+                    SetValue(rectTransform, v3);
+                    break;
+
+                case TweenLerpType.Curve:
+                    var x = startX.Evaluate(t);
+                    var y = startY.Evaluate(t);
+                    var z = startZ.Evaluate(t);
+                    SetValue(rectTransform, new Vector3(x, y, z));
+                    break;
+            }
+        }
+
+        private void SetValue(RectTransform rectTransform, Vector3 value)
+        {
+            switch (TweenRectTransformType)
+            {
+                case TweenRectTransformType.Position:
+
+                    rectTransform.anchoredPosition = value;
+
+                    break;
+
+                case TweenRectTransformType.Rotation:
+
+                    rectTransform.localEulerAngles = (value);
+
+                    break;
+
+                case TweenRectTransformType.Scale:
+
+                    // Scale keeps z at 1 so flat UI elements never get a zero z scale.
+                    rectTransform.localScale = new Vector3(value.x, value.y, 1
+
+                        );
+
+                    break;
+            }
+        }
+        /// <summary>
+        /// 回归初始状态
+        /// </summary>
+        /// <param name="rectTransform"></param>
+        public void Rest(RectTransform rectTransform)
+        {
+            switch (TweenLerpType)
+            {
+                case TweenLerpType.Default:
+                    var v3 = Start;
+                    SetValue(rectTransform, v3);
+                    break;
+
+                case TweenLerpType.Curve:
+                    // The curves are read at time 0 for the start state, not at Start, which only
+                    // the Default mode uses.
+                    var x = startX.Evaluate(0f);
+                    var y = startY.Evaluate(0f);
+                    var z = startZ.Evaluate(0f);
+
+                    SetValue(rectTransform, new Vector3(x, y, z));
+
+                    break;
+            }
+        }
+    }
+
+    [System.Serializable]
+    public class TweenCanvasGroup : TweenBasic
+    {
+        public TweenLerpType TweenLerpType;
+
+        public float StartAlpha;
+
+        public float EndAlpha;
+        public AnimationCurve startX = new AnimationCurve();
+
+        public CanvasGroup GetCanvasGroup(UnityEngine.Object CanvasGroup)
+        {
+            // Accepts either a CanvasGroup or a GameObject that carries one. Anything else gives
+            // null, and the tween is skipped.
+            var rct = CanvasGroup as UnityEngine.CanvasGroup;
+
+            if (rct == null)
+            {
+                var go = CanvasGroup as GameObject;
+                if (go != null)
+                {
+                    rct = go.GetComponent<UnityEngine.CanvasGroup>();
+                }
+            }
+
+            return rct;
+        }
+
+        protected override void ProPlay(UITweenController UITweenController,UnityEngine.Object CanvasGroup, float allTime)
+        {
+            var group = GetCanvasGroup(CanvasGroup);
+
+            if (group == null)
+            {
+                return;
+            }
+
+            // Progress is clamped to 1 so the value holds at the end. There is no lower clamp
+            // because Play only calls this once the delay has passed.
+            var t = _addTime * allTime;
+
+            if (t > 1) t = 1;
+
+            var final = 0f;
+            switch (TweenLerpType)
+            {
+                case TweenLerpType.Default:
+
+                    final = Mathf.Lerp(StartAlpha, EndAlpha, t);
+                    break;
+
+                case TweenLerpType.Curve:
+
+                    final = startX.Evaluate(t);
+                    break;
+            }
+
+            group.alpha = final;
+        }
+
+        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object CanvasGroup)
+        {
+            var group = GetCanvasGroup(CanvasGroup);
+
+            if (group == null)
+            {
+                return;
+            }
+
+            switch (TweenLerpType)
+            {
+                case TweenLerpType.Default:
+                    group.alpha = StartAlpha;
+                    break;
+
+                case TweenLerpType.Curve:
+
+                    group.alpha = startX.Evaluate(0);
+
+                    break;
+            }
+        }
+    }
+
+    [System.Serializable]
+    public class TweenGraphic : TweenBasic
+    {
+        public Color startColor;
+
+        public Color endColor;
+
+        public AnimationCurve startX = new AnimationCurve();
+
+        public Graphic GetCanvasGroup(UnityEngine.Object CanvasGroup)
+        {
+            var rct = CanvasGroup as Graphic;
+
+            if (rct == null)
+            {
+                var go = CanvasGroup as GameObject;
+                if (go != null)
+                {
+                    rct = go.GetComponent<Graphic>();
+                }
+            }
+
+            return rct;
+        }
+
+        protected override void ProPlay(UITweenController UITweenController, UnityEngine.Object CanvasGroup, float allTime)
+        {
+
+            var group = GetCanvasGroup(CanvasGroup);
+
+            if (group == null)
+            {
+                return;
+            }
+
+            var t = _addTime * allTime;
+
+            if (t > 1) t = 1;
+
+            var final = new Color();
+
+            // The curve gives the blend weight between the two colours, not the alpha channel. It
+            // is used whatever the lerp setting.
+            var alpha = startX.Evaluate(t);
+
+            final = Color.Lerp(startColor, endColor, alpha);
+
+
+
+            group.color = final;
+        }
+
+
+        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object CanvasGroup)
+        {
+            var group = GetCanvasGroup(CanvasGroup);
+            if (group == null)
+            {
+                return;
+            }
+
+            // Reset uses startColor directly and does not read the curve.
+            group.color = startColor;
+        }
+    }
+
+    [System.Serializable]
+    public class TweenPlayFx : TweenBasic
+    {
+
+        public GameObject GetCanvasGroup(UnityEngine.Object CanvasGroup)
+        {
+            var rct = CanvasGroup as GameObject;
+
+            if (rct == null)
+            {
+                var go = CanvasGroup as GameObject;
+                if (go != null)
+                {
+                    rct = go;
+                }
+            }
+
+            return rct;
+        }
+
+        protected override void ProPlay(UITweenController uiTweenController, UnityEngine.Object CanvasGroup, float allTime)
+        {
+            var group = GetCanvasGroup(CanvasGroup);
+
+            if (group == null)
+            {
+                return;
+            }
+
+            var data = uiTweenController.GetCacheData<TweenPlayFxCacheData>(this);
+            // The effects fire once per run. The flag stays set until ProRest clears it, even
+            // though this is called every frame.
+            if (!data.isPalyFx)
+            {
+                //播放特效
+                var all = group.transform.GetComponentsInChildren<ParticleSystem>();
+                data.isPalyFx = true;
+
+                for (int i = 0; i < all.Length; i++)
+                {
+                    // Stop and clear first so an effect still playing starts over from empty.
+                    // Passing false limits this to each system found, not its children, and
+                    // GetComponentsInChildren already lists every nested system.
+                    all[i].Stop(); all[i].Clear(false); 
+                    all[i].Play(false);
+                }
+            }
+        }
+
+        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object CanvasGroup)
+        {
+            // Only clears the flag. Particles already playing are not stopped.
+            var data = uiTweenController.GetCacheData<TweenPlayFxCacheData>(this);
+            data.isPalyFx = false;
+        }
+    }
+}

@@ -1,0 +1,472 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Random = System.Random;
+
+/// <summary>
+/// Wave-function-collapse style generator: each open cell's candidate set is narrowed from its
+/// placed neighbours' allowed-side lists, the cell with the fewest candidates is filled by weighted
+/// random pick, and a dead end undoes the most recently placed cell.
+/// </summary>
+public class MyWFX : MonoBehaviour
+{
+    public MapConfig MapConfig;
+
+    public int w;
+
+    public int h;
+
+    private int[,] _indexCount;
+
+
+    public List<TileMapInfo> allMapInfo = new List<TileMapInfo>();
+
+    public  WFXMapInfo[,] WfxMapInfos;
+
+    public float xJg;
+    public float yJg;
+    
+    public int startX;
+    public int startY;
+
+    /// <summary>
+    /// Seed for System.Random, so the same seed and config reproduce the same sequence of picks.
+    /// </summary>
+    public int suijiShu;
+    private Random _random;
+
+    public bool isRun;
+
+    private List<WFXMapInfo> currFindMap = new List<WFXMapInfo>();
+    private List<WFXMapInfo> _huiTuiMap= new List<WFXMapInfo>();
+
+    public Utility.Map<int, WFXMapInfo> currAllMapName = new Utility.Map<int, WFXMapInfo>();
+    
+    private void Start()
+    {
+        StartMap();
+    }
+
+    [ContextMenu("测试生成.")]
+    public void StartMap()
+    {
+        _random = new Random(suijiShu);
+        WfxMapInfos = new WFXMapInfo[w, h];
+        for (int i = 0; i < w; i++)
+        {
+            for (int j = 0; j < h; j++)
+            {
+                WfxMapInfos[i, j] = new WFXMapInfo();
+                WfxMapInfos[i, j].x = i;
+                WfxMapInfos[i, j].y = j;
+                WfxMapInfos[i, j].px = i;
+                WfxMapInfos[i, j].py = j;
+            }
+        }
+
+        allMapInfo = this.MapConfig.allMapInfo;
+        
+        // The start cell is forced to the piece named "zhixian" rather than drawn at random; with
+        // no such piece in the config nothing is spawned for it, though its name is still set.
+        RandMap(startX, startY, "zhixian");
+        
+        for (int i = 0; i < allMapInfo.Count; i++)
+        {
+            if (allMapInfo[i].root.name.Equals("zhixian"))
+            {
+                WfxMapInfos[startX, startY].g = GameObject.Instantiate(allMapInfo[i].root);
+                WfxMapInfos[startX, startY].g.transform.position = new Vector3(startX * xJg, 0, startY * yJg);
+                break;
+            }
+        }
+        // The start cell is the first entry of the undo stack, so backtracking can reach it when
+        // everything else fails.
+        _huiTuiMap.Add(WfxMapInfos[startX, startY]);
+        StartCoroutine(ShengChengMap());
+    }
+
+    public void NewShengCheng(WFXMapInfo[,] WfxMapInfos,List<WFXMapInfo> huiTuiMap,int w,int h)
+    {
+        this.w = w;
+        this.h = h;
+        _huiTuiMap = huiTuiMap;
+        this.WfxMapInfos = WfxMapInfos;
+        StartCoroutine(ShengChengMap());
+    }
+    /// <summary>
+    /// While isRun is false, each left click advances the generator by a single placement; with
+    /// isRun true one coroutine runs to completion.
+    /// </summary>
+    private void Update()
+    {
+        if (isRun)
+            return;
+        if (Input.GetMouseButtonDown(0))
+        {
+         
+            StartCoroutine(ShengChengMap());
+        }
+    }
+
+    private bool isHuiTui;
+    IEnumerator ShengChengMap()
+    {
+        var isFinish = false;
+        // Each pass rebuilds every cell's constraints from scratch, because an undone placement
+        // can widen what its neighbours may hold.
+        while (true)
+        {
+            
+            isHuiTui = false;
+            currFindMap.Clear();
+            for (int i = 0; i < w; i++)
+            {
+                for (int j = 0; j < h; j++)
+                {
+                    var minMap = WfxMapInfos[i,j];
+                    minMap.excludeName.Clear();
+                    minMap.showName.Clear();
+                }
+            }
+            // Propagation starts at (0,0) and spreads through empty cells only to their direct
+            // neighbours, so an empty cell beside an empty cell passes on its full candidate set.
+            Run(0, 0);
+            // A neighbour left with no candidate means the last placement made the grid
+            // unsolvable: that piece is banned for its cell and the cell is emptied and popped.
+            if (isHuiTui)
+            {
+                var minMap = _huiTuiMap[_huiTuiMap.Count - 1];
+                Debug.Log("回退"+ minMap.x+"__"+ minMap.y);
+                minMap.huiTuiName.Add(minMap.currShowName);
+                minMap.currShowName = null;
+                _huiTuiMap.Remove(minMap);
+            }
+            else
+            {
+                var isAll = false;
+                WFXMapInfo minMap = null;
+                // The least-constrained-first rule: the empty cell with the fewest remaining
+                // candidates is filled next; ties keep the first cell found in column-major order.
+                var currMin = int.MaxValue; 
+                for (int i = 0; i < w; i++)
+                {
+                    for (int j = 0; j < h; j++)
+                    {
+                        var tempMap = WfxMapInfos[i, j];
+                        if (string.IsNullOrEmpty(tempMap.currShowName))
+                        {
+                            isAll = true;
+                            if (tempMap.showName.Count < currMin)
+                            {
+                                minMap = tempMap;
+                                currMin = tempMap.showName.Count;
+                            }
+                        }
+                    }
+                }
+
+
+                if(!isAll)
+                {
+                    isFinish = true;
+                    break;
+                }
+
+                if (minMap != null)
+                {
+                    if (!RandMap(minMap.x, minMap.y))
+                    {
+                        // With an empty undo stack there is nothing left to retry, so generation
+                        // gives up.
+                        if (_huiTuiMap.Count <= 0)
+                        {
+                            Debug.Log("没有有效数据生成地图");
+                            yield break;
+                        }
+                        else
+                        {
+                            
+                            // Unlike the branch above, this bans and clears the top cell without
+                            // popping it; it is popped on a later pass when propagation reports a
+                            // dead end.
+                            var minMap2 = _huiTuiMap[_huiTuiMap.Count - 1];
+                            minMap2.huiTuiName.Add(minMap2.currShowName);
+                            minMap2.currShowName = null;
+                            continue;
+                        }
+                    }
+                    GameObject root = null;
+                    for (int i = 0; i < allMapInfo.Count; i++)
+                    {
+                        if (allMapInfo[i].root.name.Equals(minMap.currShowName))
+                        {
+                            root = allMapInfo[i].root;
+                            break;
+                        }
+                    }
+
+                    if (minMap.g != null)
+                    {
+                        Destroy(minMap.g);
+                    }
+                    minMap.g = GameObject.Instantiate(root);
+                    minMap.g.transform.position = new Vector3(minMap.px * xJg, 0, minMap.py * yJg);
+                
+                    // Yields one frame per placement so the level visibly builds up.
+                    yield return new WaitForSeconds(0);
+                    
+                    if (!_huiTuiMap.Contains(minMap))
+                    {
+                        _huiTuiMap.Add(minMap);
+                    }
+                    else
+                    {
+                        Debug.Log("重复数据");
+                        yield break;
+
+                    }
+                }
+
+                if (!isRun)
+                {
+                    break;
+                }
+
+                minMap = null;
+            }
+        }
+
+        if (!isFinish)
+        {
+            yield break;
+        }
+        
+        Debug.Log("循环完成");
+
+        for (int i = 0; i < w; i++)
+        {
+            for (int j = 0; j < h; j++)
+            {
+                var tempMap = WfxMapInfos[i, j];
+                // Packs world coordinates into one key, e.g. (3, 7) gives 30007; this stays unique
+                // only while py lies in 0..9999.
+                var index = tempMap.px * 10000 + tempMap.py;
+                currAllMapName[index] = tempMap;
+            }
+        }
+        
+        yield break;
+
+    }
+
+    private bool RandMap(int x,int y,string defName=null)
+    {
+        
+        var xy = WfxMapInfos[x, y];
+
+        // The pool is every piece not excluded by neighbours nor already banned here by
+        // backtracking, with weights summed for the draw.
+        List<TileMapInfo> allName=new List<TileMapInfo>();
+        int max = 0;
+        for (int i = 0; i < allMapInfo.Count; i++)
+        {
+            var tile = allMapInfo[i];
+            if (!xy.excludeName.Contains(tile.root.name)&&!xy.huiTuiName.Contains(tile.root.name))
+            {
+                max += tile.gailu;
+                allName.Add(tile);
+            }
+        }
+
+        if (allName.Count <= 0)
+        {
+            return false;
+        }
+        if (string.IsNullOrEmpty(defName))
+        {
+            // ramdx falls in [0, max); with weights 2 and 3 (max 5), 0..2 picks the first piece
+            // and 3..4 the second, so the first gets one extra slot.
+            int ramdx = _random.Next(0,max);
+            var index = 0;
+            for (int i = 0; i < allName.Count; i++)
+            {
+                index += allName[i].gailu;
+                if (ramdx <= index)
+                {
+                    xy.currShowName = allName[i].root.name;
+                    return true;
+                }
+            }
+        }
+        else
+        {
+            // A forced name skips both the weight draw and the exclusion check, and only needs the
+            // pool to be non-empty.
+            xy.currShowName = defName;
+        }
+
+        return true;
+    }
+
+    private void Run(int x, int y)
+    {
+        if (isHuiTui)
+        {
+            return;
+        }
+        WFXMapInfo tileMapInfo = WfxMapInfos[x,y];
+        // currFindMap marks visited cells so the recursive walk ends instead of bouncing between
+        // neighbours.
+        if (currFindMap.Contains(tileMapInfo))
+        {
+            return;
+        }
+        currFindMap.Add(tileMapInfo);
+        var currShowName = tileMapInfo.currShowName;
+        //判断自己的上下左右
+        List<TileMapInfo> allName=new List<TileMapInfo>();
+        if (!string.IsNullOrEmpty(currShowName))
+        {
+            for (int i = 0; i < allMapInfo.Count; i++)
+            {
+                var tile = allMapInfo[i];
+                if (currShowName.Equals(tile.root.name))
+                {
+                    allName.Add(tile);
+                }
+            }
+        }
+        else
+        {
+            if (tileMapInfo.excludeName.Count > 0)
+            {
+                for (int i = 0; i < allMapInfo.Count; i++)
+                {
+                    var tile = allMapInfo[i];
+                    if (!tileMapInfo.excludeName.Contains(tile.root.name))
+                    {
+                        allName.Add(tile);
+                    }
+                }
+            }
+            else
+            {
+                allName.AddRange(allMapInfo);
+            }
+        }
+
+        // Argument order matches the type codes in SetHind: 0 left, 1 right, 2 up (y+1), 3 down
+        // (y-1).
+        var c1 = SetHind(x - 1, y, allName,0);
+        var c2 = SetHind(x + 1, y, allName,1);
+        var c3 = SetHind(x, y + 1, allName,2);
+        var c4 = SetHind(x, y - 1, allName,3);
+        
+
+        if (!c1 || !c2 || !c3 || !c4)
+        {
+            isHuiTui = true;
+        }
+    }
+
+    /// <summary>
+    /// 设置位置数据
+    /// </summary>
+    /// <param name="type">0左边 1右边 2上边 3下边</param>
+    private bool SetHind(int x, int y, List<TileMapInfo> allName,int type)
+    {
+        // Off-grid neighbours impose no constraint.
+        if (x < 0 || x >= w || y < 0 || y >= h)
+        {
+            return true;
+        }
+
+        var myMap = WfxMapInfos[x, y];
+        // A placed neighbour is never narrowed; the walk just continues through it.
+        if (string.IsNullOrEmpty(myMap.currShowName))
+        {
+            // Union of what any candidate of the calling cell allows on this side, minus pieces
+            // already excluded or banned for this cell.
+            List<string> goCurrAllName = new List<string>();
+            for (int i = 0; i < allName.Count; i++)
+            {
+
+                var tileMapEx = allName[i];
+                List<GameObject> tempAll = null;
+                switch (type)
+                {
+                    case 0:
+                        tempAll = tileMapEx.zuo;
+                        break;
+                    case 1:
+                        tempAll = tileMapEx.you;
+                        break;
+                    case 2:
+                        tempAll = tileMapEx.shang;
+                        break;
+                    case 3:
+                        tempAll = tileMapEx.xia;
+                        break;
+                }
+                for (int j = 0; j < tempAll.Count; j++)
+                {
+                    if (!myMap.excludeName.Contains(tempAll[j].name)&&!myMap.huiTuiName.Contains(tempAll[j].name))
+                    {
+                        if (!goCurrAllName.Contains(tempAll[j].name))
+                        {
+                            goCurrAllName.Add(tempAll[j].name);
+                        }
+                    }
+                }
+
+
+
+
+            }
+
+            // Everything outside that union is excluded, so exclusions from several neighbours
+            // accumulate within one pass.
+            for (int i = 0; i < allMapInfo.Count; i++)
+            {
+
+                var tile = allMapInfo[i];
+                if (!myMap.excludeName.Contains(tile.root.name))
+                {
+                    if (!goCurrAllName.Contains(tile.root.name))
+                    {
+                        myMap.excludeName.Add(tile.root.name);
+                        if (myMap.showName.Contains(tile.root.name))
+                        {
+                            myMap.showName.Remove(tile.root.name);
+                        }
+                    }
+                }
+            }
+
+  
+            if (goCurrAllName.Count <= 0 && string.IsNullOrEmpty(myMap.currShowName))
+            {
+                Debug.Log("没有可选的图" + x + "___" + y + "___" + type);
+                return false;
+            }
+
+            for (int i = 0; i < goCurrAllName.Count ; i++)
+            {
+                if (!myMap.showName.Contains(goCurrAllName[i]))
+                {
+                    myMap.showName.Remove(goCurrAllName[i]);
+                }
+            }
+
+
+
+
+            // The candidate list is replaced by this side's union, so only the last neighbour to
+            // visit decides the count used for the fewest-candidates choice.
+            myMap.showName = goCurrAllName;
+        }
+
+        Run(x, y);
+        return true;
+    }
+}

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Utility;
+
+namespace Utility.CTween
+{
+    /// <summary>
+    /// Static registry of running tweens and reuse pools. All tweens are advanced from one
+    /// render-update callback added in Init.
+    /// </summary>
+    public static class CustomTweenManager
+    {
+        public static AnimationCurveLibrary AnimationCurveLibrary => Singleton<UITool.AnimationCurveManager>.Instance.AnimationCurveLibrary;
+
+        /// <summary>
+        /// FPS is not read anywhere in this file.
+        /// </summary>
+        private static int FPS = 30;
+
+        public static List<CustomVectorTween> RuningVectorTweens = new List<CustomVectorTween>();
+
+        public static Queue<CustomVectorTween> VectorTweenPool = new Queue<CustomVectorTween>();
+
+        public static List<CustomFloatTween> RuningFloatTweens = new List<CustomFloatTween>();
+
+        public static Queue<CustomFloatTween> FloatTweenPool = new Queue<CustomFloatTween>();
+
+        public static void Init()
+        {
+            // Call this once. Each call adds Update again, so tweens would advance once per
+            // registration every frame.
+            StaticUpdater.Instance.AddRenderUpdateCallBack(Update);
+        }
+
+        public static CustomVectorTween To(CustomGetter<Vector2> getter, CustomSetter<Vector2> setter, Vector2 endValue, float duration, GameObject target)
+        {
+            CustomVectorTween ctv;
+
+            // A reused tween still holds its previous settings until CustomInit runs.
+            if (VectorTweenPool.Count > 0)
+            {
+                ctv = VectorTweenPool.Dequeue();
+            }
+            else
+            {
+                ctv = new CustomVectorTween();
+            }
+
+            ctv.CustomInit(getter, setter, endValue, duration, target);
+
+            RuningVectorTweens.Add(ctv);
+
+            return ctv;
+        }
+
+        public static CustomFloatTween To(CustomGetter<float> getter, CustomSetter<float> setter, float endValue, float duration, GameObject target)
+        {
+            CustomFloatTween ctv;
+
+            if (FloatTweenPool.Count > 0)
+            {
+                ctv = FloatTweenPool.Dequeue();
+            }
+            else
+            {
+                ctv = new CustomFloatTween();
+            }
+
+            ctv.CustomInit(getter, setter, endValue, duration, target);
+
+            RuningFloatTweens.Add(ctv);
+
+            return ctv;
+        }
+
+        public static void Update()
+        {
+            // The count is read fresh on every pass, so a tween that removes itself during Update
+            // makes the next one be skipped this frame.
+            for (int i = 0; i < RuningVectorTweens.Count; i++)
+            {
+                RuningVectorTweens[i].Update();
+            }
+
+            for (int i = 0; i < RuningFloatTweens.Count; i++)
+            {
+                RuningFloatTweens[i].Update();
+            }
+        }
+
+        /// <summary>
+        /// Takes the tween out of the running list only. It is not put back in VectorTweenPool
+        /// here.
+        /// </summary>
+        public static void VectorRecycle(CustomVectorTween customVectorTween)
+        {
+            RuningVectorTweens.Remove(customVectorTween);
+        }
+
+        public static void FloatRecycle(CustomFloatTween customFloatTween)
+        {
+            RuningFloatTweens.Remove(customFloatTween);
+        }
+
+    }
+}
