@@ -11,7 +11,7 @@ namespace Bramevan.Core
             
         }
 
-        public void Enter(Core.State.IStateEnterData iStateEnterData)
+        public void Enter(global::Core.State.IStateEnterData iStateEnterData)
         {
            
         }

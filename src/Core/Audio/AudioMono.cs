@@ -15,7 +15,7 @@ namespace Core.Audio
         /// </summary>
         void Awake()
         {
-            Utility.Singleton<AudioManager>.Instance.Play(audioName, isLoop);
+            global::Utility.Singleton<AudioManager>.Instance.Play(audioName, isLoop);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Core.AssetLoadTool.Asset
         protected BundleLoadBasic _bundleLoadTask;
         protected override void StartLoadAsset<T>()
         {
-            Utility.Singleton<AssetBundleLoadManager>.Instance.AddBundleTask(_assetInfo.bundle, async (bundleLoad, data) =>
+            global::Utility.Singleton<AssetBundleLoadManager>.Instance.AddBundleTask(_assetInfo.bundle, async (bundleLoad, data) =>
             {
                 // A null bundle means the bundle failed, so the error callback fires and nothing
                 // is held for disposal.

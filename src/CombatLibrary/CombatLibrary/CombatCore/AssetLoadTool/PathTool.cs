@@ -1,4 +1,3 @@
-using CombatLibrary.CombatLibrary.CombatCore.IO.PathConfigModel;
 using UnityEngine;
 using Utility;
 

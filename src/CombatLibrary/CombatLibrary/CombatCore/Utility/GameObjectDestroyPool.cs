@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CombatLibrary.CombatLibrary.CombatData;
 using UnityEngine;
 using Utility;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Core.Tool;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
