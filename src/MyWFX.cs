@@ -284,14 +284,14 @@ public class MyWFX : MonoBehaviour
         }
         if (string.IsNullOrEmpty(defName))
         {
-            // ramdx falls in [0, max); with weights 2 and 3 (max 5), 0..2 picks the first piece
-            // and 3..4 the second, so the first gets one extra slot.
+            // ramdx falls in [0, max); with weights 2 and 3 (max 5), 0..1 picks the first piece
+            // and 2..4 the second.
             int ramdx = _random.Next(0,max);
             var index = 0;
             for (int i = 0; i < allName.Count; i++)
             {
                 index += allName[i].gailu;
-                if (ramdx <= index)
+                if (ramdx < index)
                 {
                     xy.currShowName = allName[i].root.name;
                     return true;

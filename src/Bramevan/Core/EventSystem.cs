@@ -71,6 +71,13 @@ namespace Bramevan.Core
         public void Add(Assembly assembly)
         {
             this._assemblies[assembly.GetName().Name + ".dll"] = assembly;
+            foreach (Type type in assembly.GetTypes())
+            {
+                foreach (SystemBaseAttribute attribute in type.GetCustomAttributes<SystemBaseAttribute>())
+                {
+                    this._mapSet.Add(attribute.AttributeType, type);
+                }
+            }
         }
 
         /// <summary>

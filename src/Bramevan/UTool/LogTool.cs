@@ -70,13 +70,8 @@ namespace Bramevan.UTool
             Debug.LogError(ColorLog(msg, ColorForRed));
         }
 
-        /// <summary>
-        /// Exception also calls SendException, so this overload reports the exception to LogSend
-        /// twice.
-        /// </summary>
         public static void Error(Exception e)
         {
-            LogSend?.SendException(e);
             Exception(e);
         }
 

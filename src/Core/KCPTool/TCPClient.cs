@@ -87,7 +87,7 @@ namespace Core.KCPTool
                     if (length <= 0)
                     {
                         Thread.Sleep(1);
-                        return;
+                        break;
                     }
 
                     try

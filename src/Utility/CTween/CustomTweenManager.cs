@@ -75,14 +75,13 @@ namespace Utility.CTween
 
         public static void Update()
         {
-            // The count is read fresh on every pass, so a tween that removes itself during Update
-            // makes the next one be skipped this frame.
-            for (int i = 0; i < RuningVectorTweens.Count; i++)
+            // Walked backward, so a tween that removes itself during Update skips no other one.
+            for (int i = RuningVectorTweens.Count - 1; i >= 0; i--)
             {
                 RuningVectorTweens[i].Update();
             }
 
-            for (int i = 0; i < RuningFloatTweens.Count; i++)
+            for (int i = RuningFloatTweens.Count - 1; i >= 0; i--)
             {
                 RuningFloatTweens[i].Update();
             }

@@ -36,9 +36,8 @@ namespace CombatLibrary.CombatLibrary.CombatCore
             if (a != null)
             {
                 var key = a.GetHashCode();
-                // Once more than 1000 items are stored, further recycled items are dropped; the
-                // count field is not consulted.
-                if (_map.Count > 1000)
+                // Once count items are stored, further recycled items are dropped.
+                if (_map.Count >= count)
                 {
                     return;
                 }

@@ -22,8 +22,6 @@ namespace Core.AssetLoadTool.Asset
 
             webRequest.SendWebRequest().completed += asyncOperation =>
             {
-                // Only status 200 counts as success. Any other code, including other 2xx codes, is
-                // only logged.
                 if (webRequest.responseCode == 200)
                 {
                     LogTool.Log("下载完成" + bundleName);
@@ -42,6 +40,7 @@ namespace Core.AssetLoadTool.Asset
                 else
                 {
                     LogTool.Error(url + "_____" + webRequest.error);
+                    LoadFinish(null);
                 }
             };
         }

@@ -9,6 +9,18 @@ namespace Core.AssetLoadTool.Asset
     {
         protected override void StartLoadAsset<T>()
         {
+            // Read without a bundle; the load finishes on a later frame, as a bundle load does.
+            T asset = Resources.Load<T>(_assetInfo.name);
+            timers.Add(TimerComponent.Instance.AddTimer(0, () =>
+            {
+                if (asset == null)
+                {
+                    CallErrorBack();
+                    return;
+                }
+
+                LoadFinish<T>(asset);
+            }, 1, null));
         }
 
         private List<TimerEntity> timers = new List<TimerEntity>();

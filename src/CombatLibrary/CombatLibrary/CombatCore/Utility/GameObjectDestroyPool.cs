@@ -90,9 +90,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
             int count = 0;
             for (int i = 0; i < pool.Count; ++i)
             {
-                // The check is count <= maxCount, so maxCount + 1 objects are taken per frame, two
-                // with maxCount = 1.
-                if (count <= maxCount)
+                if (count < maxCount)
                 {
                     _removeGameObjecet.Add(pool[i]);
                     pool.RemoveAt(i);

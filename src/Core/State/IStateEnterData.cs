@@ -1,0 +1,9 @@
+namespace Core.State
+{
+    /// <summary>
+    /// Data handed to a state when it is entered.
+    /// </summary>
+    public interface IStateEnterData
+    {
+    }
+}
