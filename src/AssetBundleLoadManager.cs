@@ -4,7 +4,6 @@ using System.IO;
 using Bramevan.Core;
 using CombatLibrary.CombatLibrary.CombatCore.AssetLoadTool;
 using Core.AssetLoadTool.Asset;
-using UnityEngine;
 using Utility;
 
 /// <summary>
@@ -32,7 +31,7 @@ public class AssetBundleLoadManager
 
     public AssetBundleLoadManager()
     {
-        
+        StaticUpdater.Instance.AddRenderUpdateCallBack(Update);
     }
 
     private void Update()

@@ -44,7 +44,6 @@ public class BundleLoadBasic : LoadTaskBasic
         // A failed bundle leaves the manager at once, so the next request loads it again.
         if (assetBundle == null)
         {
-            _ownTasks.Clear();
             Singleton<AssetBundleLoadManager>.Instance.RemoveBundleTask(this);
         }
 
@@ -77,7 +76,6 @@ public class BundleLoadBasic : LoadTaskBasic
         }
 
         _assetBundle.Unload(true);
-        loadState = LoadState.Disposed;
         Singleton<AssetBundleLoadManager>.Instance.RemoveBundleTask(this);
     }
 }

@@ -64,6 +64,7 @@ public class TetsFx : MonoBehaviour
                     }
                 }
                 MyWfx.NewShengCheng(wFxMapInfos,huiTuiMap,x,y);
+                lastPos = transform.position;
             }
         }
     }

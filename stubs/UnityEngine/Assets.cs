@@ -19,10 +19,6 @@ namespace UnityEngine
     {
     }
 
-    public class TextAsset : Object
-    {
-    }
-
     /// <summary>
     /// One asset line of a stand-in bundle file: "&lt;assetName&gt; &lt;TypeFullName&gt; [&lt;ComponentTypeFullName&gt; ...]".
     /// Blank lines and lines starting with '#' are skipped. The asset itself is made on first request.
@@ -95,50 +91,27 @@ namespace UnityEngine
             _entries = entries;
         }
 
-        /// <summary>Null when the file is missing.</summary>
-        public static AssetBundle LoadFromFile(string path)
-        {
-            return File.Exists(path) ? new AssetBundle(AssetEntry.Parse(File.ReadAllText(path))) { name = Path.GetFileName(path) } : null;
-        }
-
-        /// <summary>Reads the file now; the request completes on the next frame.</summary>
+        /// <summary>Reads the file now (no bundle when it is missing); the request completes on the next frame.</summary>
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
-            var request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
+            var request = new AssetBundleCreateRequest();
+            if (File.Exists(path))
+            {
+                request.assetBundle = new AssetBundle(AssetEntry.Parse(File.ReadAllText(path))) { name = Path.GetFileName(path) };
+            }
             request.Finish();
             return request;
         }
 
-        public Object LoadAsset(string name, Type type)
+        /// <summary>The asset named name whose type is T or derives from it, else null; made on first request.</summary>
+        public T LoadAsset<T>(string name) where T : Object
         {
-            var entry = AssetEntry.Find(_entries, name, type);
+            var entry = AssetEntry.Find(_entries, name, typeof(T));
             if (entry == null)
             {
                 return null;
             }
-            return entry.asset ??= entry.Create();
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return (T)LoadAsset(name, typeof(T));
-        }
-
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
-        {
-            var request = new AssetBundleRequest { asset = LoadAsset<T>(name) };
-            request.Finish();
-            return request;
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            return _entries.Select(e => e.name).ToArray();
-        }
-
-        public bool Contains(string name)
-        {
-            return _entries.Any(e => string.Equals(e.name, name, StringComparison.OrdinalIgnoreCase));
+            return (T)(entry.asset ??= entry.Create());
         }
 
         /// <summary>With true, the assets loaded from the bundle are destroyed too.</summary>
@@ -158,11 +131,6 @@ namespace UnityEngine
     public class AssetBundleCreateRequest : AsyncOperation
     {
         public AssetBundle assetBundle { get; internal set; }
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     public static class Resources

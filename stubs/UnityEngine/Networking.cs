@@ -38,7 +38,7 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>
-        /// Sends a GET on a background thread; result, responseCode, error and the downloaded bytes are set
+        /// Sends a GET on a background thread; result, responseCode, error and the handler's content are set
         /// before the operation completes on the frame loop. A status of 400 or more is a ProtocolError; no
         /// answer, or a certificate the certificateHandler rejects, is a ConnectionError.
         /// </summary>
@@ -92,12 +92,9 @@ namespace UnityEngine.Networking
 
     public class DownloadHandler
     {
-        public byte[] data { get; private set; }
-
         /// <summary>Takes the body of a successful answer; throws when it cannot be read as this handler's content.</summary>
         internal virtual void Receive(byte[] body)
         {
-            data = body;
         }
     }
 
@@ -112,7 +109,6 @@ namespace UnityEngine.Networking
 
         internal override void Receive(byte[] body)
         {
-            base.Receive(body);
             _entries = AssetEntry.Parse(Encoding.UTF8.GetString(body));
         }
 

@@ -15,6 +15,7 @@ public static class TestRuntime
         EventSystem.Instance.Dispose();
         StaticUpdater.Instance = null;
         GameObjectDestroyPool.Instance = null;
+        Singleton<AssetBundleLoadManager>.Instance = null;
         GameStart start = new GameObject("GameStart").AddComponent<GameStart>();
         EngineLoop.Tick();
         return start;
