@@ -33,7 +33,6 @@ public class SlipTests
     public void DestroyPoolDestroysOneAFrame()
     {
         TestRuntime.Start();
-        GameObjectDestroyPool.Instance.Dispose();
         var items = new[] { new GameObject("a"), new GameObject("b"), new GameObject("c") };
         foreach (var item in items)
         {

@@ -74,6 +74,7 @@ namespace Utility.CTween
             base.Dispose();
             _setter = null;
             _target = null;
+            AnimationCurve = CustomTweenManager.AnimationCurveLibrary.Line;
             CustomTweenManager.VectorRecycle(this);
             CustomTweenManager.VectorTweenPool.Enqueue(this);
         }
