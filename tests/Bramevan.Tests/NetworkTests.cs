@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using System.Threading.Tasks;
 using Core.AssetLoadTool.Asset;
 using Core.KCPTool;
 using GameServer;
@@ -23,14 +24,14 @@ public class NetworkTests
     }
 
     [Fact]
-    public void TcpClientConnectsAfterHandshakeAndFramesReachServer()
+    public async Task TcpClientConnectsAfterHandshakeAndFramesReachServer()
     {
         using var server = new TcpGameServer();
         var endPoint = new IPEndPoint(IPAddress.Loopback, server.Port);
         var client = new TCPClient();
         try
         {
-            Assert.True(client.Connect(endPoint, 7, null).Wait(3000));
+            await client.Connect(endPoint, 7, null).WaitAsync(TimeSpan.FromSeconds(3));
             Assert.True(client.IsConnection);
 
             var big = Enumerable.Range(0, 300000).Select(i => (byte)i).ToArray();
@@ -55,13 +56,13 @@ public class NetworkTests
     }
 
     [Fact]
-    public void TcpClientMarksItselfDisconnectedWhenServerCloses()
+    public async Task TcpClientMarksItselfDisconnectedWhenServerCloses()
     {
         using var server = new TcpGameServer();
         var client = new TCPClient();
         try
         {
-            Assert.True(client.Connect(new IPEndPoint(IPAddress.Loopback, server.Port), 1, null).Wait(3000));
+            await client.Connect(new IPEndPoint(IPAddress.Loopback, server.Port), 1, null).WaitAsync(TimeSpan.FromSeconds(3));
             server.Close();
             Assert.True(WaitFor(() => client.disconnect));
             Assert.False(client.IsConnection);
@@ -73,35 +74,36 @@ public class NetworkTests
     }
 
     [Fact]
-    public void TcpClientFailsWithoutServerAndReadsHandshakeSplitAcrossReads()
+    public async Task TcpClientConnectReturnsWithErrorFlagsWithoutServer()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-
-        // Nothing accepts on a stopped listener's port: Connect returns with the error flags set.
-        var refused = new TCPClient();
+        var endPoint = (IPEndPoint)listener.LocalEndpoint;
         listener.Stop();
-        Assert.True(refused.Connect(new IPEndPoint(IPAddress.Loopback, port), 1, null).Wait(3000));
-        Assert.True(refused.serveError);
-        Assert.True(refused.disconnect);
+        var client = new TCPClient();
+        await client.Connect(endPoint, 1, null).WaitAsync(TimeSpan.FromSeconds(3));
+        Assert.True(client.serveError);
+        Assert.True(client.disconnect);
+    }
 
-        // The handshake answer comes in three pieces: part of the head, the rest of it with part
-        // of the body, then the rest of the body.
-        listener = new TcpListener(IPAddress.Loopback, 0);
+    [Fact]
+    public async Task TcpClientReadsHandshakeSplitAcrossReads()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var client = new TCPClient();
         try
         {
-            var connect = client.Connect(new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port), 3, null);
+            var connect = client.Connect((IPEndPoint)listener.LocalEndpoint, 3, null);
             using var socket = listener.AcceptSocket();
             var reply = new byte[] { (byte)SendDataType.ShakeHands }.Concat(SocketTool.IntToByte(8)).Concat(SocketTool.LongToByte(3)).ToArray();
+            // Part of the head, the rest of it with part of the body, then the rest of the body.
             foreach (var piece in new[] { reply[..3], reply[3..8], reply[8..] })
             {
                 socket.Send(piece);
                 Thread.Sleep(50);
             }
-            Assert.True(connect.Wait(3000));
+            await connect.WaitAsync(TimeSpan.FromSeconds(3));
             Assert.True(client.IsConnection);
         }
         finally

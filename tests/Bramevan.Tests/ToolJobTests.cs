@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using Bramevan.UTool;
 using CombatLibrary.CombatLibrary.CombatCore;
@@ -60,7 +61,7 @@ public class ToolJobTests
 
         var again = CombatListPool<int>.Instance.Get();
         Assert.Same(list, again);
-        Assert.Equal(0, again.Count);
+        Assert.Empty(again);
         Assert.False(again.isNotPool);
         Assert.Equal(Thread.CurrentThread.ManagedThreadId, again.tranId);
         // Recycled twice, kept once: the next list is a new one.
@@ -146,6 +147,44 @@ public class ToolJobTests
         three.Register((a, b, c) => sum = a + b + c).UnRegister();
         three.Trigger(1, 1, 1);
         Assert.Equal(16, sum);
+    }
+
+    [Fact]
+    public void LogToolHonoursIsDebugTagsColoursAndReportsErrors()
+    {
+        var output = new StringWriter();
+        var (oldOut, oldError) = (Console.Out, Console.Error);
+        Console.SetOut(output);
+        Console.SetError(output);
+        var recorder = new LogRecorder();
+        LogTool.LogSend = recorder;
+        try
+        {
+            LogTool.IsDebug = false;
+            LogTool.Log("hidden");
+            LogTool.Log((object)"hidden too");
+            LogTool.IsDebug = true;
+            LogTool.Log("shown");
+            LogTool.Warning("careful");
+            LogTool.Error("bad");
+            var e = new InvalidOperationException();
+            LogTool.Exception(e);
+
+            var text = output.ToString();
+            Assert.DoesNotContain("hidden", text);
+            Assert.Contains("<color=green>[shown]</color>", text);
+            Assert.Contains("<color=orange>[careful]</color>", text);
+            Assert.Contains("<color=red>[bad]</color>", text);
+            Assert.Equal(new[] { "bad" }, recorder.errors);
+            Assert.Equal(new[] { e }, recorder.exceptions);
+        }
+        finally
+        {
+            Console.SetOut(oldOut);
+            Console.SetError(oldError);
+            LogTool.LogSend = null;
+            LogTool.IsDebug = false;
+        }
     }
 
     [Fact]

@@ -90,7 +90,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
             int count = 0;
             for (int i = 0; i < pool.Count; ++i)
             {
-                if (count <= maxCount)
+                if (count < maxCount)
                 {
                     _removeGameObjecet.Add(pool[i]);
                     pool.RemoveAt(i);
