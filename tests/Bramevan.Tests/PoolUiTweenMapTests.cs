@@ -364,6 +364,20 @@ public class PoolUiTweenMapTests
         go.SendMessage("OnAnimatorMove");
         Assert.Null(exited);
         Assert.Equal(1, moved);
+
+        // The destroy and exit event components report on destroy and on disable.
+        var exitEvent = go.AddComponent<ExitEventGameObject>();
+        exitEvent.Collider = collider;
+        Collider left = null;
+        exitEvent.OnCollisionExitEvent = c => left = c;
+        var entity = go.AddComponent<CombatLibrary.CombatLibrary.CombatCore.Utility.GameObjectEntity>();
+        IGObjectPoolInterface destroyed = null;
+        entity.OnDestroyCallBack = o => destroyed = o;
+        entity.IgObjectPoolInterface = new GameObjectPool();
+        go.SetActive(false);
+        Assert.Same(collider, left);
+        UnityEngine.Object.Destroy(go);
+        Assert.Same(entity.IgObjectPoolInterface, destroyed);
     }
 
     [Fact]
