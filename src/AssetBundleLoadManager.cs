@@ -24,7 +24,6 @@ public class AssetBundleLoadManager
     private Dictionary<string, string> _assetBundleNames;
     private readonly Dictionary<string, BundleLoadBasic> _bundleTasks = new Dictionary<string, BundleLoadBasic>();
     private readonly Dictionary<string, AssetLoadTaskBasic> _assetTasks = new Dictionary<string, AssetLoadTaskBasic>();
-    private readonly Dictionary<AssetLoadTaskBasic, int> _waitCounts = new Dictionary<AssetLoadTaskBasic, int>();
 
     public string RootPersistentBundleURL => PathTool.Instance.bundlePersistentAssetsPath + "/";
     public string RootStreamingBundleURL => PathTool.Instance.bundleStreamingAssetsPath + "/";
@@ -85,19 +84,13 @@ public class AssetBundleLoadManager
             _assetTasks.Add(assetName, task);
         }
 
-        _waitCounts[task] = _waitCounts.TryGetValue(task, out int waitCount) ? waitCount + 1 : 1;
         LoadAssetCallBackData callBack = new LoadAssetCallBackData();
         callBack.loadEndCallBack = (handle, userData) =>
         {
-            // A failed task is freed after its last waiter has its null: freeing it earlier would
-            // drop the callbacks of the others.
-            if (--_waitCounts[task] == 0)
+            // A failed task is freed, so the next request loads the asset again.
+            if (handle == null)
             {
-                _waitCounts.Remove(task);
-                if (handle == null)
-                {
-                    task.Dispose();
-                }
+                task.Dispose();
             }
 
             ret.SetResult(handle, null);

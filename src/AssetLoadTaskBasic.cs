@@ -226,10 +226,12 @@ public class AssetLoadTaskBasic : LoadTaskBasic
 
     protected void CallErrorBack()
     {
-        // Every pending callback receives null as the handle.
-        for (int i = 0; i < loadEndCallBackData.Count; i++)
+        // Every pending callback receives null as the handle. As in LoadAsset, a copy is walked,
+        // so a callback that disposes the task does not drop the others.
+        LoadAssetCallBackData[] callBacks = loadEndCallBackData.ToArray();
+        for (int i = 0; i < callBacks.Length; i++)
         {
-            LoadAssetCallBackData callBackData = loadEndCallBackData[i];
+            LoadAssetCallBackData callBackData = callBacks[i];
             callBackData.loadEndCallBack?.Invoke(null, callBackData.userData);
         }
 
