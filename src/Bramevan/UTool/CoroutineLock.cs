@@ -27,12 +27,6 @@ namespace Bramevan.UTool
                 return;
             }
 
-            // Its timeout is dropped, so it cannot hand the key on a second time later.
-            foreach (var kv in CoroutineLockComponent.Instance.timers)
-            {
-                kv.Value.Remove(this);
-            }
-
             CoroutineLockComponent.Instance.NextFrameRun(this);
         }
     }

@@ -92,6 +92,12 @@ namespace Bramevan.UTool
                 long time = self.timeOutIds.Dequeue();
                 foreach (CoroutineLock coroutineLock in self.timers[time])
                 {
+                    // A lock disposed before its timeout has already handed the key on.
+                    if (coroutineLock.IsDisposed)
+                    {
+                        continue;
+                    }
+
                     self.timerOutTimer.Enqueue(coroutineLock);
 
                     // 超时的要及时删除
