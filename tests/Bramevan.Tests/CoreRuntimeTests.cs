@@ -217,7 +217,8 @@ public class CoreRuntimeTests
 
         Assert.Equal(42, plus.GetResult());
         Assert.Equal("boom", caught.GetResult());
-        Assert.Throws<InvalidOperationException>(() => trigger.SetResult());
+        Assert.Throws<InvalidOperationException>(() => source.SetResult(99, null));
+        Assert.Equal(41, source.GetResult());
     }
 
     [Fact]

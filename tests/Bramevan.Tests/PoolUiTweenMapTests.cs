@@ -178,6 +178,33 @@ public class PoolUiTweenMapTests
         Assert.True(go != null);
     }
 
+    [Fact]
+    public void ImageMoveContainerFliesToXZeroAlongTheCurveAndDisposesInTheFrameAFlightEnds()
+    {
+        TestRuntime.Start();
+        GObjectPool.Instance = new GObjectPool();
+        var container = new ImageMoveContainer();
+        var coins = new GameObject[2];
+        for (var i = 0; i < 2; i++)
+        {
+            coins[i] = new GameObject("coin", typeof(RectTransform));
+            var pool = new GameObjectPool { poolObjName = "coin" };
+            pool.SetGameObject(coins[i]);
+            container.AddACurve(new Vector2(150, -300), new Vector2(0, 320), 0, 4f / (i + 1), pool);
+        }
+        StaticUpdater.Instance.AddRenderUpdateCallBack(container.RenderUpdateCallBack);
+
+        EngineLoop.Tick(0.125f);
+        Assert.NotEqual(new Vector2(0, 320), coins[0].GetComponent<RectTransform>().anchoredPosition);
+        EngineLoop.Tick(0.125f);
+        EngineLoop.Tick(0.125f);
+        Assert.False(coins[0].activeSelf);
+        Assert.True(coins[1].activeSelf);
+        container.Dispose();
+        StaticUpdater.Instance.RemoveRenderUpdateCallBack(container.RenderUpdateCallBack);
+        Assert.False(coins[1].activeSelf);
+    }
+
     private static AnimationCurveLibrary StartTweens()
     {
         TestRuntime.Start();

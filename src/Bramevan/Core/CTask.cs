@@ -39,15 +39,19 @@ namespace Bramevan.Core
 
         public void SetResult()
         {
-            Complete(null);
+            Complete(null, null);
         }
 
         public void SetException(Exception exception)
         {
-            Complete(ExceptionDispatchInfo.Capture(exception));
+            Complete(ExceptionDispatchInfo.Capture(exception), null);
         }
 
-        private void Complete(ExceptionDispatchInfo exception)
+        /// <summary>
+        /// storeResult runs only once the task is known to be pending, so a refused completion
+        /// leaves the first result in place.
+        /// </summary>
+        private protected void Complete(ExceptionDispatchInfo exception, Action storeResult)
         {
             Action continuation;
             lock (_lock)
@@ -57,6 +61,7 @@ namespace Bramevan.Core
                     throw new InvalidOperationException("CTask is already completed");
                 }
 
+                storeResult?.Invoke();
                 _exception = exception;
                 _status = exception == null ? AwaiterStatus.Succeeded : AwaiterStatus.Faulted;
                 continuation = _continuation;
@@ -107,8 +112,7 @@ namespace Bramevan.Core
         /// </summary>
         public void SetResult(T result, object userData = null)
         {
-            _result = result;
-            SetResult();
+            Complete(null, () => _result = result);
         }
     }
 

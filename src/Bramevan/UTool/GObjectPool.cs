@@ -20,6 +20,11 @@ namespace Bramevan.UTool
         //回收：等待延迟隐藏后休眠，超出池子上限的销毁
         public async void Recycle(IGObjectPoolInterface obj)
         {
+            if (obj == null)
+            {
+                return;
+            }
+
             obj.isUse = false;
             await obj.DelayHide();
             obj.DormancyObj();

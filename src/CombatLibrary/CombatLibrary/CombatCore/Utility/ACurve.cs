@@ -101,8 +101,8 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
                 }
             }
 
-            //end位置是0，则是说明当前时间进度已经超出了配置最大时间
-            if (end.t == 0)
+            // No key has BSLt beyond currTime: the progress is past the last key.
+            if (end.BSLt == 0)
             {
                 var curve = this.CurveInfos[this.CurveInfos.Count - 1];
                 return new Vector2(curve.t, curve.v);
