@@ -48,7 +48,7 @@ public class GPUAnimtion
     /// </summary>
     public void GetGPUAnchors(int index, out Vector3 pos, out Quaternion unityQuaternion)
     {
-        if (index < 0 || gpuEcsCurrentAttachmentAnchors.Count <= index)
+        if (index < 0 || gpuEcsCurrentAttachmentAnchors == null || gpuEcsCurrentAttachmentAnchors.Count <= index)
         {
             pos = Vector3.zero;
             unityQuaternion = Quaternion.identity;

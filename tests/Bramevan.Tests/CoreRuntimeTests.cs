@@ -37,6 +37,18 @@ public class ProbeEntity : Entity
     }
 }
 
+public class TwinProbeEntity : Entity
+{
+    public List<string> Log = new List<string>();
+
+    [CustomMethod(CustomMethodType.Update)]
+    [CustomMethod(CustomMethodType.LateUpdate)]
+    public void Tick()
+    {
+        Log.Add("tick");
+    }
+}
+
 [ObjectSystem]
 public class ProbeSystem
 {
@@ -134,6 +146,29 @@ public class CoreRuntimeTests
         Assert.DoesNotContain(typeof(ProbeSystem), events.GetTypes(typeof(ObjectSystemAttribute)));
         events.Add(typeof(ProbeSystem).Assembly);
         Assert.Contains(typeof(ProbeSystem), events.GetTypes(typeof(ObjectSystemAttribute)));
+    }
+
+    [Fact]
+    public void EntityEventSystem_RunsAMethodMarkedTwiceForEachMark()
+    {
+        EventSystem.Instance.Dispose();
+        TwinProbeEntity probe = new Entity().AddChildWithId<TwinProbeEntity, int, int, int>(2, 0, 0, 0);
+        EventSystem.Instance.Update();
+        EventSystem.Instance.LateUpdate();
+        Assert.Equal(new[] { "tick", "tick" }, probe.Log);
+    }
+
+    [Fact]
+    public void EntityEventSystem_RegisteredAgainAfterUnregistering_UpdatesOncePerFrame()
+    {
+        EventSystem.Instance.Dispose();
+        EventSystem events = EventSystem.Instance;
+        ProbeEntity probe = NewProbe();
+        events.RegisterSystem(probe, false);
+        events.RegisterSystem(probe);
+        events.Update();
+        events.LateUpdate();
+        Assert.Equal(new[] { "awake 1b3", "update", "late" }, probe.Log);
     }
 
     [Fact]

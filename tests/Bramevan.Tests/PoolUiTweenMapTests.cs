@@ -134,7 +134,9 @@ public class PoolUiTweenMapTests
         GObjectPool.Instance.Recycle(extra);
         Assert.Null(extra.own);
         Assert.True(extraGo == null);
+        Assert.True(extra.isDestroy);
         Assert.True(kept.own != null);
+        Assert.False(kept.isDestroy);
     }
 
     [Fact]

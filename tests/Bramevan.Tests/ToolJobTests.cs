@@ -48,6 +48,13 @@ public class ToolJobTests
         Assert.Equal(0.5f, point.x, 4);
         Assert.Equal(0.875f, point.y, 4);
         Assert.Equal(new Vector2(1, 1), bezier.EvaluateForVector2(0.5f, 2));
+        // Keys at 2 and 4 with t = 3: halfway along (2,0) (2,0) (4,4) (4,4), y = 4 * 3/8 + 4/8.
+        var later = new ACurve(new[]
+        {
+            new CurveInfo { t = 2, v = 0, it = 2, ot = 0 },
+            new CurveInfo { t = 4, v = 4, it = 4, ot = 4 },
+        }) { CurveType = CurveType.BSL };
+        Assert.Equal(2f, later.Evaluate(3), 4);
     }
 
     [Fact]

@@ -117,19 +117,17 @@ namespace Bramevan.Core
             MethodInfo[] methods = type.GetMethods();
             for (int i = 0; i < methods.Length; i++)
             {
-                CustomMethod iCustomMethod = methods[i].GetCustomAttribute<CustomMethod>();
-                if (iCustomMethod == null)
+                // A method may carry several marks and is listed once under each.
+                foreach (CustomMethod iCustomMethod in methods[i].GetCustomAttributes<CustomMethod>())
                 {
-                    continue;
-                }
+                    if (!_methodName.TryGetValue(iCustomMethod.CustomMethodType, out var list))
+                    {
+                        list = new List<MethodInfo>();
+                        _methodName.Add(iCustomMethod.CustomMethodType, list);
+                    }
 
-                if (!_methodName.TryGetValue(iCustomMethod.CustomMethodType, out var list))
-                {
-                    list = new List<MethodInfo>();
-                    _methodName.Add(iCustomMethod.CustomMethodType, list);
+                    list.Add(methods[i]);
                 }
-
-                list.Add(methods[i]);
             }
 
             // The cache is filled once per type and never cleared.
@@ -145,7 +143,8 @@ namespace Bramevan.Core
                 return;
             }
 
-            // Registering again is ignored, so an entity is never queued twice.
+            // Registering again is ignored, and an entity still queued from an earlier registration
+            // is not queued again, so an entity is never queued twice.
             if (this.currEntity.ContainsKey(component))
             {
                 return;
@@ -158,12 +157,12 @@ namespace Bramevan.Core
             methodName.Begin();
             while (methodName.Next())
             {
-                if (methodName.Key == CustomMethodType.Update)
+                if (methodName.Key == CustomMethodType.Update && !this._updates.Contains(component) && !this._updates2.Contains(component))
                 {
                     this._updates.Enqueue(component);
                 }
 
-                if (methodName.Key == CustomMethodType.LateUpdate)
+                if (methodName.Key == CustomMethodType.LateUpdate && !this._lateUpdates.Contains(component) && !this._lateUpdates2.Contains(component))
                 {
                     this._lateUpdates.Enqueue(component);
                 }
@@ -172,7 +171,8 @@ namespace Bramevan.Core
 
         /// <summary>
         /// Only the method lookup is cleared. The entity stays in the update queues until it is
-        /// disposed, and Dispatch then finds nothing to call.
+        /// disposed, and Dispatch then finds nothing to call. Registering it again does not queue it
+        /// a second time.
         /// </summary>
         public void Remove(Entity instanceId)
         {

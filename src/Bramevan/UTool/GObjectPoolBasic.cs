@@ -36,7 +36,7 @@ namespace Bramevan.UTool
         protected Vector3 _rotation;//旋转
         public string poolObjName { get; set; }
         public bool isUse { get; set; }
-        public bool isDestroy { get; }
+        public bool isDestroy { get; private set; }
         private DelayHide delayHide;
         //重置数据
         public virtual void ResetData()
@@ -136,6 +136,7 @@ namespace Bramevan.UTool
             //执行外部方法
             ProOnDestroy();
             _own = null;
+            isDestroy = true;
         }
         //初始化对象
         public void SetGameObject(GameObject gameObject) {

@@ -33,7 +33,7 @@ namespace Bramevan.UTool
 
         public bool isUse { get; set; }
 
-        public bool isDestroy { get; }
+        public bool isDestroy { get; private set; }
 
         public AssetHandle AssetHandle { get; set; }
 
@@ -113,6 +113,7 @@ namespace Bramevan.UTool
         {
             // Releases the asset handle but leaves _own set; Dispose clears it.
             AssetHandle?.Release();
+            isDestroy = true;
         }
 
         public virtual void SetGameObject(GameObject gameObject)

@@ -286,7 +286,7 @@ namespace Core.Utility
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            return Value.ToString();
+            return Value.ToString(format, formatProvider);
         }
     }
 }

@@ -162,7 +162,8 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
             Vector2 endPoint = new Vector2((float) end.t, (float) end.v);
             Vector2 endTangent = new Vector2((float) end.it, (float) end.ot);
 
-            // The raw t is used as the Bezier parameter, not rescaled into the segment.
+            // Rescales t into the segment, e.g. keys at 2 and 4 with t = 3 give 0.5.
+            t = (t - start.t) / (end.t - start.t);
             Vector2 firstControlPoint = Vector2.Lerp(startPoint, startTangent, t);
             Vector2 connectControlPoint = Vector2.Lerp(startTangent, endTangent, t);
             Vector2 endControlPoint = Vector2.Lerp(endTangent, endPoint, t);
