@@ -181,6 +181,7 @@ public class AssetLoadTaskBasic : LoadTaskBasic
         {
             Bramevan.UTool.LogTool.Error("资源加载出问题" + this._assetInfo.name + "___" + e.Message);
             Bramevan.UTool.LogTool.Error(e);
+            return null;
         }
 
         return ret;
@@ -227,7 +228,9 @@ public class AssetLoadTaskBasic : LoadTaskBasic
     protected void CallErrorBack()
     {
         // Every pending callback receives null as the handle. As in LoadAsset, a copy is walked,
-        // so a callback that disposes the task does not drop the others.
+        // so a callback that disposes the task does not drop the others. Once the load has ended
+        // the callbacks have had the asset, so a callback that throws fails no other.
+        if (loadState == LoadState.End) return;
         LoadAssetCallBackData[] callBacks = loadEndCallBackData.ToArray();
         for (int i = 0; i < callBacks.Length; i++)
         {

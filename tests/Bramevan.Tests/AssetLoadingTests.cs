@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -110,6 +111,31 @@ public class AssetLoadingTests : IDisposable
         // The failed tasks left the bundle: with its file gone nothing loads.
         File.Delete(UnitsPath);
         Assert.Null(Await(manager.LoadAssetAsyncTask<AnimationCurveLibrary>("curves.asset")));
+    }
+
+    [Fact]
+    public void AssetThatFailsToLoadGivesNullInsteadOfWaitingForEver()
+    {
+        AssetBundleLoadManager manager = Start(BundleLoadType.LocalBundle);
+        Write("StreamingAssets/Unknown/broken", "broken.asset " + typeof(UnloadableAsset).FullName);
+        Write("StreamingAssets/Unknown/AssetList.txt", "broken.asset broken");
+        Assert.Null(Await(manager.LoadAssetAsyncTask<UnloadableAsset>("broken.asset")));
+    }
+
+    [Fact]
+    public void CallbackThatThrowsLeavesTheOtherWaitersTheirOneHandle()
+    {
+        Start(BundleLoadType.LocalBundle);
+        WriteUnits();
+        var handles = new List<AssetHandle>();
+        var task = new BundleAssetLoadTask();
+        task.InitAsset<AnimationCurveLibrary>(new AssetInfo { bundle = "units", name = "curves.asset" }, false,
+            new LoadAssetCallBackData { loadEndCallBack = (handle, data) => handles.Add(handle) });
+        task.AddCallBack<AnimationCurveLibrary>(new LoadAssetCallBackData { loadEndCallBack = (handle, data) => throw new InvalidOperationException() });
+        task.AddCallBack<AnimationCurveLibrary>(new LoadAssetCallBackData { loadEndCallBack = (handle, data) => handles.Add(handle) });
+        Assert.True(EngineLoop.RunUntil(() => handles.Count >= 2, 3000));
+        Assert.Equal(2, handles.Count);
+        Assert.All(handles, Assert.NotNull);
     }
 
     [Fact]
@@ -224,5 +250,14 @@ public class AssetLoadingTests : IDisposable
         Assert.Equal("hit.wav", source.clip.name);
         Assert.True(source.loop);
         Assert.True(source.isPlaying);
+    }
+}
+
+// An asset whose making fails, as a load from its bundle can.
+public class UnloadableAsset : ScriptableObject
+{
+    public UnloadableAsset()
+    {
+        throw new InvalidOperationException("cannot be made");
     }
 }

@@ -36,6 +36,7 @@ namespace Core.AssetLoadTool.Asset
                 catch (Exception e)
                 {
                     LogTool.Error(_assetInfo.name + "资源加载失败" + _assetInfo.bundle + "  " + e.Message);
+                    CallErrorBack();
                 }
             }, this);
         }
