@@ -24,6 +24,7 @@ public class WXDownload : Singleton<WXDownload>
 				Debug.LogError(url+"下载失败"+ webRequest.result.ToString());
 				finish?.Invoke(false);
 			}
+			webRequest.Dispose();
 		};
 	}
 

@@ -84,6 +84,11 @@ namespace UnityEngine.Networking
             });
             return operation;
         }
+
+        /// <summary>The stand-in holds nothing native: the connection is closed when the request completes.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation

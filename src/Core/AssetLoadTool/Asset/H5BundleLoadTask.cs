@@ -42,6 +42,7 @@ namespace Core.AssetLoadTool.Asset
                     LogTool.Error(url + "_____" + webRequest.error);
                     LoadFinish(null);
                 }
+                webRequest.Dispose();
             };
         }
     }
