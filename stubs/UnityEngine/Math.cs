@@ -110,6 +110,8 @@ namespace UnityEngine
         }
 
         public float xMin => x;
+
+        public float xMax => x + width;
     }
 
     public static class Mathf

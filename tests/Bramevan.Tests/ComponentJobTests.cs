@@ -79,9 +79,16 @@ public class ComponentJobTests
         EngineLoop.Tick(0.75f);
         scene.Expect(0.25f, true);
         Assert.True(scene.controller.isUpdate);
+        // The effect fires again in the second cycle.
+        EngineLoop.Tick(0.5f);
+        Assert.Equal(2, scene.fx.playCount);
 
-        // A child controller's active groups follow the parent's clock.
+        // A child controller's active groups follow the parent's clock; its inactive group stays.
         var child = new TweenScene(true, false);
+        var idle = new GameObject("idle").AddComponent<CanvasGroup>();
+        var idleAsset = ScriptableObject.CreateInstance<TweenAssetInfo>();
+        idleAsset.allTweenInfo.Add(new TweenEntity { TweenType = TweenType.CanvasGroup, duration = 1, TweenCanvasGroup = new TweenCanvasGroup() });
+        child.controller.GrpupInfos.Add(new TweenAssetGrpupInfo { TweenAssetInfo = idleAsset, allTargets = { idle } });
         var parent = new GameObject("parent").AddComponent<UITweenController>();
         child.controller.transform.SetParent(parent.transform);
         parent.StartPlay(true);
@@ -89,6 +96,13 @@ public class ComponentJobTests
         Assert.Equal(1, parent.maxDuration);
         EngineLoop.Tick(0.5f);
         child.Expect(0.5f, true);
+        Assert.Equal(1, idle.alpha);
+
+        // Stopping the parent stops the children it started.
+        parent.StartPlay(true);
+        parent.Stop();
+        EngineLoop.Tick(0.25f);
+        child.Expect(0, true);
     }
 
     [Fact]

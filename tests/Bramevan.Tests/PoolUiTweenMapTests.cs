@@ -73,10 +73,11 @@ public class PoolUiTweenMapTests
 
         var closed = 0;
         var closedTask = panel.UIClosed(() => closed++);
+        var secondTask = panel.UIClosed();
         panel.Close();
         panel.Close();
         Assert.Equal(1, closed);
-        Assert.True(closedTask.IsCompleted);
+        Assert.True(closedTask.IsCompleted && secondTask.IsCompleted);
         Assert.False(go.activeSelf);
         Assert.Null(UIManager.Instance.currOpenPanel);
 

@@ -365,9 +365,8 @@ namespace Bramevan.Mono
         /// <returns>异步操作任务</returns>
         public async CTask UIClosed(Action action = null)
         {
-            // Each call replaces the pending task, so only the latest caller is awaiting the new
-            // one, while callbacks accumulate.
-            _closedTask = CTask.Create(false);
+            // Every caller awaits the same pending task, and callbacks accumulate.
+            _closedTask ??= CTask.Create(false);
             _closedCallback += action;
             await _closedTask;
         }

@@ -78,9 +78,9 @@ namespace Utility.UIAdapter
             }
             else  if (anchorPointType == AnchorPointType.Right)
             {
-                // The Right side also reads the left inset xMin, so this assumes the notch inset
-                // is the same on both sides. It moves the element inward the other way.
-                if (safeArea.xMin > 0)
+                // The Right side reads the right inset, the screen width past xMax, and moves the
+                // element inward the other way.
+                if (Screen.width - safeArea.xMax > 0)
                 {
                     if (offsetX > 0)
                     {
@@ -88,7 +88,7 @@ namespace Utility.UIAdapter
                     }
                     else
                     {
-                        myRectTransform.anchoredPosition = new Vector2(anchoredPosition.x - safeArea.xMin * num4, anchoredPosition.y);
+                        myRectTransform.anchoredPosition = new Vector2(anchoredPosition.x - (Screen.width - safeArea.xMax) * num4, anchoredPosition.y);
                     }
 
                 }

@@ -82,9 +82,8 @@ namespace Utility.UIAdapter
                     var safeArea = Screen.safeArea;
                     var num6 = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height - _canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
 
-                    // The right edge moves left by the left inset xMin, the same figure used for
-                    // the left edge.
-                    myRectTransform.offsetMax = new Vector2(offsetMax.x - safeArea.xMin * num6 / magnification, offsetMax.y);
+                    // The right edge moves left by the right inset, the screen width past xMax.
+                    myRectTransform.offsetMax = new Vector2(offsetMax.x - (Screen.width - safeArea.xMax) * num6 / magnification, offsetMax.y);
                 }
             }
 

@@ -46,7 +46,7 @@ namespace Core.UI.UTool.UITween
             // Clamped only from above. For example, _addTime 0.25 and allTime 2 give 0.5, while
             // 0.75 and 2 give 1.5, which becomes 1.
             float t = _addTime * allTime;
-            if (t > 1)
+            if (t > 1 || float.IsNaN(t))
             {
                 t = 1;
             }

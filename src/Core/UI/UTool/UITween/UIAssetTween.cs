@@ -117,14 +117,19 @@ namespace Core.UI.UTool.UITween
             }
 
             // Wraps time into one cycle. With maxDuration 2 and t 5.5, t becomes 1.5. maxDuration
-            // must be set by StartPlay or SetMaxTime first, or the result is NaN.
+            // must be set by StartPlay or SetMaxTime first, or the result is NaN. currTime keeps
+            // the last t, so a new cycle lets the effects fire again.
+            var newCycle = false;
             if (isLoop)
             {
+                newCycle = (int)(t / maxDuration) != (int)(currTime / maxDuration);
+                currTime = t;
                 t %= maxDuration;
             }
 
             for (var i = 0; i < TweenAssetInfo.allTweenInfo.Count; i++)
             {
+                if (newCycle) TweenAssetInfo.allTweenInfo[i].TweenPlayFx?.Rest(UITweenController, allTargets[i]);
                 TweenAssetInfo.allTweenInfo[i].Play(UITweenController, allTargets[i], t, isFallBack);
             }
         }
@@ -300,7 +305,8 @@ namespace Core.UI.UTool.UITween
             this.delay = delay;
             this.duration = duration;
             // Precomputed step, so progress is allTime times _addTime. A duration of 0 gives
-            // infinity, so progress clamps to 1 at once.
+            // infinity, so progress clamps to 1 at once; at allTime 0 the product is NaN, which
+            // the callers clamp to 1 as well.
             _addTime = 1.0f / duration;
         }
 
@@ -467,7 +473,7 @@ namespace Core.UI.UTool.UITween
             // because Play only calls this once the delay has passed.
             var t = _addTime * allTime;
 
-            if (t > 1) t = 1;
+            if (t > 1 || float.IsNaN(t)) t = 1;
 
             var final = 0f;
             switch (TweenLerpType)
@@ -547,7 +553,7 @@ namespace Core.UI.UTool.UITween
 
             var t = _addTime * allTime;
 
-            if (t > 1) t = 1;
+            if (t > 1 || float.IsNaN(t)) t = 1;
 
             var final = new Color();
 
@@ -606,8 +612,8 @@ namespace Core.UI.UTool.UITween
             }
 
             var data = uiTweenController.GetCacheData<TweenPlayFxCacheData>(this);
-            // The effects fire once per run. The flag stays set until ProRest clears it, even
-            // though this is called every frame.
+            // The effects fire once per run or loop cycle. The flag stays set until ProRest clears
+            // it, even though this is called every frame.
             if (!data.isPalyFx)
             {
                 //播放特效

@@ -132,6 +132,10 @@ namespace Core.UI.UTool.UITween
         public void Stop()
         {
             isUpdate = false;
+            for (int i = 0; i < _uiTweenControllers.Count; i++)
+            {
+                _uiTweenControllers[i].Stop();
+            }
         }
 
         /// <summary>
@@ -278,13 +282,13 @@ namespace Core.UI.UTool.UITween
 
 
         /// <summary>
-        /// Drives every group in GrpupInfos, not just the ones a start selected.
+        /// Drives the active groups in GrpupInfos, the ones StartPlay starts in a child.
         /// </summary>
         private void PlayTween(float t, bool isFallBack)
         {
             for (int i = 0; i < GrpupInfos.Count; i++)
             {
-                GrpupInfos[i].PlayTween(this, t, isFallBack);
+                if (GrpupInfos[i].isActive) GrpupInfos[i].PlayTween(this, t, isFallBack);
             }
         }
 
