@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -105,6 +107,43 @@ public class NetworkTests
             }
             await connect.WaitAsync(TimeSpan.FromSeconds(3));
             Assert.True(client.IsConnection);
+        }
+        finally
+        {
+            client.Dispose();
+            listener.Stop();
+        }
+    }
+
+    private class DataClient : IClient
+    {
+        public byte[] Data;
+        public int GetGameFrame() => 0;
+        public void ReceiveData(byte[] data) => Data = data;
+    }
+
+    [Fact]
+    public async Task TcpClientHandsDataFramesToItsClient()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var client = new TCPClient();
+        var receiver = new DataClient();
+        try
+        {
+            var connect = client.Connect((IPEndPoint)listener.LocalEndpoint, 3, receiver);
+            using var socket = listener.AcceptSocket();
+            var zipped = new MemoryStream();
+            using (var gzip = new GZipStream(zipped, CompressionMode.Compress))
+            {
+                gzip.Write(new byte[] { 5, 6, 7 });
+            }
+            var body = zipped.ToArray();
+            socket.Send(new byte[] { (byte)SendDataType.ShakeHands }.Concat(SocketTool.IntToByte(8)).Concat(SocketTool.LongToByte(3))
+                .Append((byte)SendDataType.Data).Concat(SocketTool.IntToByte(body.Length)).Concat(body).ToArray());
+            await connect.WaitAsync(TimeSpan.FromSeconds(3));
+            Assert.True(WaitFor(() => receiver.Data != null));
+            Assert.Equal(new byte[] { 5, 6, 7 }, receiver.Data);
         }
         finally
         {

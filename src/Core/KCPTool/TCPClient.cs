@@ -49,6 +49,7 @@ namespace Core.KCPTool
             }
             catch (Exception e)
             {
+                socket?.Dispose();
                 disconnect = true;
                 LogTool.Exception(e);
                 isStartConnect = false;
@@ -207,6 +208,9 @@ namespace Core.KCPTool
                                     _cTask.SetResult();
                                     LogTool.Log("握手成功");
                                     break;
+                                case SendDataType.Data:
+                                    client?.ReceiveData(buffer);
+                                    break;
                             }
                         }       
                     }
@@ -225,6 +229,11 @@ namespace Core.KCPTool
 
             IsConnection = false;
             disconnect = true;
+            if (!_cTask.IsCompleted)
+            {
+                serveError = true;
+                _cTask.SetResult();
+            }
             LogTool.Log("服务器执行完毕");
         }
 
