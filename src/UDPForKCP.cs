@@ -66,14 +66,15 @@ public class UDPForKCP : IKcpCallback, System.IDisposable
 
         byte[] buffer2;
         buffer2 = buffer.Memory.Span.Slice(0, avalidLength).ToArray();
+        buffer.Dispose();
 
         // LockObject must be set whenever isLockSend is true, or lock throws.
         if (isLockSend)
         {
             lock (LockObject)
             {
-                client.Send(buffer2, buffer2.Length, EndPoint);
-                buffer.Dispose();
+                // A connected client sends to its own endpoint, and takes none here.
+                client.Send(buffer2, buffer2.Length, isConnect ? null : EndPoint);
             }       
         }
         else
@@ -86,7 +87,6 @@ public class UDPForKCP : IKcpCallback, System.IDisposable
             {
                 client.Send(buffer2, buffer2.Length, EndPoint);
             }
-            buffer.Dispose();
         }
 
     }
@@ -112,20 +112,26 @@ public class UDPForKCP : IKcpCallback, System.IDisposable
             (buffer, length) = kcp.TryRecv();
         }
 
-        return buffer.Memory.Span.Slice(0, length).ToArray();
+        using (buffer) return buffer.Memory.Span.Slice(0, length).ToArray();
     }
 
     /// <summary>
-    /// Runs until the socket is disposed; the await then throws on the freed client, which ends the
-    /// loop.
+    /// Runs until Dispose clears the thread field; what the freed client or kcp then throws is
+    /// caught here, since nothing outside an async void method can catch it.
     /// </summary>
     private async void BeginRecv()
     {
-        while (true)
+        while (_udpClientThread != null)
         {
-            var udpReceiveResult = await client.ReceiveAsync();
+            try
+            {
+                var udpReceiveResult = await client.ReceiveAsync();
 
-            kcp.Input(udpReceiveResult.Buffer);
+                kcp.Input(udpReceiveResult.Buffer);
+            }
+            catch
+            {
+            }
         }
     }
 

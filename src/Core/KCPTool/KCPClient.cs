@@ -27,6 +27,7 @@ namespace Core.KCPTool
         private IClient client;
         
         private long lasetGetHandshakeTime = 0;
+        private long connectTime;
         private Kcp _kcp;
         public Kcp kcp
         {
@@ -41,6 +42,7 @@ namespace Core.KCPTool
         public async CTask Connect(IPEndPoint endPoint, long playerId, IClient client)
         {
             _cTask = CTask.Create(false);
+            connectTime = DateTime.Now.Ticks;
             try
             {
                 this.client = client;
@@ -111,6 +113,8 @@ namespace Core.KCPTool
                 {
                     socket.Dispose();
                     socket = null;
+                    disconnect = true;
+                    IsConnection = false;
                 }
             }
 
@@ -148,7 +152,7 @@ namespace Core.KCPTool
                 avalidLength = data.Item2;
             }
 
-            return Buffer.Memory.Span.Slice(0, avalidLength).ToArray();
+            using (Buffer) return Buffer.Memory.Span.Slice(0, avalidLength).ToArray();
         }
 
         async void BeginRecv()
@@ -184,6 +188,7 @@ namespace Core.KCPTool
                 catch (Exception e)
                 {
                     LogTool.Log("链接断开");
+                    socket?.Dispose();
                     socket = null;
                     disconnect = true;
                     IsConnection = false;
@@ -208,8 +213,11 @@ namespace Core.KCPTool
                         {
                             disconnect = true;
                             IsConnection = false;
-                            return;
                         }
+                    }
+                    else if (!_cTask.IsCompleted && DateTime.Now.Ticks - connectTime > 70000000L)
+                    {
+                        _cTask.SetException(new TimeoutException("握手超时"));
                     }
 
                     Thread.Sleep(5);
@@ -290,6 +298,9 @@ namespace Core.KCPTool
                             isAwaitReConnect = false;
                             IsConnection = true;
                             lasetGetHandshakeTime = DateTime.Now.Ticks;
+                            break;
+                        case SendDataType.Data:
+                            client?.ReceiveData(data);
                             break;
                     }
                 }
