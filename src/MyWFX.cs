@@ -51,6 +51,18 @@ public class MyWFX : MonoBehaviour
     public void StartMap()
     {
         _random = new Random(suijiShu);
+        // A second run starts afresh: the last grid's pieces leave the scene, its cells the undo stack.
+        if (WfxMapInfos != null)
+        {
+            foreach (var old in WfxMapInfos)
+            {
+                if (old.g != null)
+                {
+                    Destroy(old.g);
+                }
+            }
+        }
+        _huiTuiMap.Clear();
         WfxMapInfos = new WFXMapInfo[w, h];
         for (int i = 0; i < w; i++)
         {
@@ -135,6 +147,11 @@ public class MyWFX : MonoBehaviour
             // unsolvable: that piece is banned for its cell and the cell is emptied and popped.
             if (isHuiTui)
             {
+                if (_huiTuiMap.Count <= 0)
+                {
+                    Debug.Log("没有有效数据生成地图");
+                    yield break;
+                }
                 var minMap = _huiTuiMap[_huiTuiMap.Count - 1];
                 Debug.Log("回退"+ minMap.x+"__"+ minMap.y);
                 minMap.huiTuiName.Add(minMap.currShowName);
@@ -186,12 +203,12 @@ public class MyWFX : MonoBehaviour
                         else
                         {
                             
-                            // Unlike the branch above, this bans and clears the top cell without
-                            // popping it; it is popped on a later pass when propagation reports a
-                            // dead end.
+                            // As in the branch above, the top cell's piece is banned and the cell
+                            // is emptied and popped.
                             var minMap2 = _huiTuiMap[_huiTuiMap.Count - 1];
                             minMap2.huiTuiName.Add(minMap2.currShowName);
                             minMap2.currShowName = null;
+                            _huiTuiMap.Remove(minMap2);
                             continue;
                         }
                     }
@@ -297,6 +314,8 @@ public class MyWFX : MonoBehaviour
                     return true;
                 }
             }
+            // Only zero-weight pieces are left, and those are never drawn.
+            return false;
         }
         else
         {

@@ -291,16 +291,22 @@ public class PoolUiTweenMapTests
         return config;
     }
 
-    private static MyWFX Generate(bool checker, int w, int h)
+    private static MyWFX NewMap(MapConfig config, int w, int h)
     {
-        TestRuntime.Start();
         var wfx = new GameObject("map").AddComponent<MyWFX>();
-        wfx.MapConfig = Tiles(checker);
+        wfx.MapConfig = config;
         wfx.w = w;
         wfx.h = h;
         wfx.xJg = 10;
         wfx.yJg = 10;
         wfx.isRun = true;
+        return wfx;
+    }
+
+    private static MyWFX Generate(bool checker, int w, int h)
+    {
+        TestRuntime.Start();
+        var wfx = NewMap(Tiles(checker), w, h);
         Assert.True(EngineLoop.RunUntil(() => wfx.currAllMapName.Count == w * h));
         return wfx;
     }
@@ -334,6 +340,50 @@ public class PoolUiTweenMapTests
                 Assert.Equal((i + j) % 2 == 0 ? "zhixian" : "wan", wfx.WfxMapInfos[i, j].currShowName);
             }
         }
+    }
+
+    // Right of "zhixian" only a piece outside the config may lie, so the start piece is undone and
+    // its cell filled again.
+    [Fact]
+    public void MyWfxRefillsACellUndoneForANeighbourWithNoPiece()
+    {
+        TestRuntime.Start();
+        var config = Tiles(false);
+        config.allMapInfo[0].you = new List<GameObject> { new GameObject("outside") };
+        var wfx = NewMap(config, 2, 1);
+        Assert.True(EngineLoop.RunUntil(() => wfx.currAllMapName.Count == 2, 1000));
+        Assert.Equal("wan", wfx.WfxMapInfos[0, 0].currShowName);
+    }
+
+    // No map fits: "zhixian" takes only an outside piece on either side and "wan" only "zhixian"
+    // on its left. The generator gives up within the frame instead of looping.
+    [Fact]
+    public void MyWfxGivesUpOnAMapThatNoPiecesFit()
+    {
+        TestRuntime.Start();
+        var config = Tiles(false);
+        config.allMapInfo[0].zuo = config.allMapInfo[0].you = new List<GameObject> { new GameObject("outside") };
+        config.allMapInfo[1].zuo = new List<GameObject> { config.allMapInfo[0].root };
+        var wfx = NewMap(config, 2, 1);
+        Assert.True(System.Threading.Tasks.Task.Run(() => EngineLoop.Tick()).Wait(2000));
+        Assert.Equal(0, wfx.currAllMapName.Count);
+    }
+
+    // "wan" has no weight, so it is never drawn: a cell left with "wan" alone undoes its neighbour.
+    [Fact]
+    public void MyWfxUndoesAPieceThatLeavesANeighbourOnlyZeroWeightPieces()
+    {
+        TestRuntime.Start();
+        var pieces = new List<GameObject> { new GameObject("zhixian"), new GameObject("wan"), new GameObject("san") };
+        var config = ScriptableObject.CreateInstance<MapConfig>();
+        foreach (var piece in pieces)
+        {
+            config.allMapInfo.Add(new TileMapInfo { root = piece, gailu = piece.name == "wan" ? 0 : 1, zuo = pieces, you = pieces, shang = pieces, xia = pieces });
+        }
+        config.allMapInfo[0].you = new List<GameObject> { pieces[1] };
+        var wfx = NewMap(config, 2, 1);
+        Assert.True(EngineLoop.RunUntil(() => wfx.currAllMapName.Count == 2, 1000));
+        Assert.Equal("san", wfx.WfxMapInfos[0, 0].currShowName);
     }
 
     [Fact]
