@@ -17,4 +17,21 @@ namespace Bramevan.Core
                 /// </summary>
                 void GetResult();
         }
+
+        /// <summary>
+        /// 异步 Awaiter 通用接口、状态机
+        /// </summary>
+        /// <typeparam name="TResult">返回值</typeparam>
+        public interface IAwaiter<out TResult> : INotifyCompletion
+        {
+                /// <summary>
+                /// 完成
+                /// </summary>
+                bool IsCompleted { get; }
+                
+                /// <summary>
+                /// 获取结果
+                /// </summary>
+                TResult GetResult();
+        }
 }
