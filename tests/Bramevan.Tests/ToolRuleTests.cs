@@ -10,8 +10,8 @@ using Utility.CTween;
 using Utility.UITool;
 using Xunit;
 
-// One test per slip of issue 8; each failed before its mend.
-public class SlipTests
+// Rules of the logging, pool, map-pick and tween tools.
+public class ToolRuleTests
 {
     [Fact]
     public void LogToolErrorSendsExceptionOnce()
