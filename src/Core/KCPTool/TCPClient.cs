@@ -22,7 +22,7 @@ namespace Core.KCPTool
         private int lastCount = 0;
         private byte lastSendType = 0;
         private byte[] weiBaoBuffData;
-        private Thread _udpClientThread;
+        private Thread _receiveThread;
         private IClient client;
         private long playerId;
         private bool isFinish;
@@ -59,8 +59,8 @@ namespace Core.KCPTool
 
             IsConnection = false;
             disconnect = false;
-            _udpClientThread = new Thread(TheUpdate);
-            _udpClientThread.Start();
+            _receiveThread = new Thread(TheUpdate);
+            _receiveThread.Start();
             var data = SocketTool.LongToByte(playerId);
 
             this.SendToServer(SendDataType.ShakeHands, data);
@@ -268,7 +268,7 @@ namespace Core.KCPTool
             socket?.Close();
             socket?.Dispose();
             socket = null;
-            _udpClientThread = null;
+            _receiveThread = null;
         }
     }
 }
