@@ -82,11 +82,11 @@ namespace Core.KCPTool
 
         public void ReConnect(IPEndPoint endPoint, int gameFrame)
         {
-            var data1 = SocketTool.LongToByte(playerId);
-            var data0 = SocketTool.IntToByte(gameFrame);
-            byte[] data = new byte[data1.Length + data0.Length];
-            Array.Copy(data1, 0, data, 0, data1.Length);
-            Array.Copy(data0, 0, data, data1.Length, data0.Length);
+            var playerIdBytes = SocketTool.LongToByte(playerId);
+            var gameFrameBytes = SocketTool.IntToByte(gameFrame);
+            byte[] data = new byte[playerIdBytes.Length + gameFrameBytes.Length];
+            Array.Copy(playerIdBytes, 0, data, 0, playerIdBytes.Length);
+            Array.Copy(gameFrameBytes, 0, data, playerIdBytes.Length, gameFrameBytes.Length);
             SendToServer(SendDataType.GetGameFrameByte, data);
         }
 
@@ -247,9 +247,9 @@ namespace Core.KCPTool
                     byte[] data = null;
                     if (sendDataType == SendDataType.Data)
                     {
-                        byte[] d = new byte[rFrame.Length - 1];
-                        Array.Copy(rFrame, 1, d, 0, d.Length);
-                        using (System.IO.MemoryStream inputMs = new System.IO.MemoryStream(d))
+                        byte[] body = new byte[rFrame.Length - 1];
+                        Array.Copy(rFrame, 1, body, 0, body.Length);
+                        using (System.IO.MemoryStream inputMs = new System.IO.MemoryStream(body))
                         {
                             using (System.IO.MemoryStream outputMs = new System.IO.MemoryStream())
                             {

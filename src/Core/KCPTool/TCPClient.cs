@@ -70,11 +70,11 @@ namespace Core.KCPTool
 
         public async void ReConnect(IPEndPoint endPoint, int gameFrame)
         {
-            var data1 = SocketTool.LongToByte(playerId);
-            var data0 = SocketTool.IntToByte(gameFrame);
-            byte[] data = new byte[data1.Length + data0.Length];
-            Array.Copy(data1, 0, data, 0, data1.Length);
-            Array.Copy(data0, 0, data, data1.Length, data0.Length);
+            var playerIdBytes = SocketTool.LongToByte(playerId);
+            var gameFrameBytes = SocketTool.IntToByte(gameFrame);
+            byte[] data = new byte[playerIdBytes.Length + gameFrameBytes.Length];
+            Array.Copy(playerIdBytes, 0, data, 0, playerIdBytes.Length);
+            Array.Copy(gameFrameBytes, 0, data, playerIdBytes.Length, gameFrameBytes.Length);
             SendToServer(SendDataType.GetGameFrameByte, data);
         }
 
