@@ -23,15 +23,15 @@ namespace Core.AssetLoadTool.Asset
                 _bundleLoadTask = bundleLoad;
                 try
                 {
-                    T pUObject = await bundleLoad.LoadAsset<T>(_assetInfo.name);
+                    T asset = await bundleLoad.LoadAsset<T>(_assetInfo.name);
                     // A missing or wrongly typed asset comes back null rather than throwing.
-                    if (pUObject == null)
+                    if (asset == null)
                     {
                         LogTool.Error(_assetInfo.name + "资源加载失败" + _assetInfo.bundle);
                         CallErrorBack();
                         return;
                     }
-                    LoadFinish<T>(pUObject);
+                    LoadFinish<T>(asset);
                 }
                 catch (Exception e)
                 {
