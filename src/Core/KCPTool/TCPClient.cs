@@ -164,10 +164,10 @@ namespace Core.KCPTool
                             {
                                 if (lastCount - lastBuffData.Length > length)
                                 {
-                                    byte[] bBuffer = new byte[lastBuffData.Length + length];
-                                    Array.Copy(lastBuffData, 0, bBuffer, 0, lastBuffData.Length);
-                                    Array.Copy(buffData, 0, bBuffer, lastBuffData.Length, length);
-                                    lastBuffData = bBuffer;
+                                    byte[] mergedBuffer = new byte[lastBuffData.Length + length];
+                                    Array.Copy(lastBuffData, 0, mergedBuffer, 0, lastBuffData.Length);
+                                    Array.Copy(buffData, 0, mergedBuffer, lastBuffData.Length, length);
+                                    lastBuffData = mergedBuffer;
                                     break;
                                 }
                                 else if (lastBuffData != null)
@@ -242,11 +242,11 @@ namespace Core.KCPTool
             byte[] data = null;
             data = new byte[buffer.Length + 5];
             data[0] = (byte) sendDataType;
-            var bData = SocketTool.IntToByte(buffer.Length);
-            data[1] = bData[0];
-            data[2] = bData[1];
-            data[3] = bData[2];
-            data[4] = bData[3];
+            var lengthBytes = SocketTool.IntToByte(buffer.Length);
+            data[1] = lengthBytes[0];
+            data[2] = lengthBytes[1];
+            data[3] = lengthBytes[2];
+            data[4] = lengthBytes[3];
             Array.Copy(buffer, 0, data, 5, buffer.Length);
             try
             {
