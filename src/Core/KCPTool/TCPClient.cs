@@ -239,8 +239,7 @@ namespace Core.KCPTool
 
         public void SendToServer(SendDataType sendDataType, byte[] buffer)
         {
-            byte[] data = null;
-            data = new byte[buffer.Length + 5];
+            byte[] data = new byte[buffer.Length + 5];
             data[0] = (byte) sendDataType;
             var lengthBytes = SocketTool.IntToByte(buffer.Length);
             data[1] = lengthBytes[0];
