@@ -125,7 +125,7 @@ namespace Bramevan.Core
             curve1.BSLt = 0;
             // An integer from -10 to 9 times 30 gives a shift of -300 to 270, shared by both
             // points so the path bends one way.
-            var num1 = (int)Random.Range(-10, 10) * 30;
+            var num1 = Random.Range(-10, 10) * 30;
 
             Vector3 it1 = (target - bs1).normalized;
             it1 = new Vector3(Random.Range(-100, 100), Random.Range(-100, 100));

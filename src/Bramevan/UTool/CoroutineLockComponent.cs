@@ -40,20 +40,18 @@ namespace Bramevan.UTool
         [CustomMethod(CustomMethodType.Update)]
         public void Update()
         {
-            CoroutineLockComponent self = this;
-
             // Timeouts are checked before draining nextFrameRun, so locks that time out this frame
             // are released on the next Update, not this one.
-            TimeoutCheck(self);
+            TimeoutCheck(this);
 
             // Count is captured first, so locks queued while notifying wait for the next frame.
-            int count = self.nextFrameRun.Count;
+            int count = nextFrameRun.Count;
             for (int i = 0; i < count; ++i)
             {
-                CoroutineLock coroutineLock = self.nextFrameRun.Dequeue();
+                CoroutineLock coroutineLock = nextFrameRun.Dequeue();
                 // Passing 0 as count hands the next waiter a lock with count 0, unlike the 1 given
                 // to a first caller.
-                self.Notify(coroutineLock.key, coroutineLock.keyName, 0);
+                Notify(coroutineLock.key, coroutineLock.keyName, 0);
             }
         }
 
@@ -142,8 +140,7 @@ namespace Bramevan.UTool
 
         public CoroutineLock CreateCoroutineLock(long key, string keyName, int time, int count)
         {
-            CoroutineLockComponent self = this;
-            CoroutineLock result = self.AddChildWithId<CoroutineLock, long, string, int>(++self.idGenerator, key, keyName, count, isFromPool: true);
+            CoroutineLock result = AddChildWithId<CoroutineLock, long, string, int>(++idGenerator, key, keyName, count, isFromPool: true);
             if (time > 0)
             {
                 AddTimer(TimeHelper.ClientNow() + time, result);

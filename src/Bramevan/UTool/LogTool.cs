@@ -24,9 +24,8 @@ namespace Bramevan.UTool
         /// </summary>
         private static StringBuilder ColorLog(object str, string color)
         {
-            string colorStr = color;
             StringBuilder ddd = new StringBuilder();
-            ddd.AppendFormat("<color={1}>[{0}]</color>", str, colorStr);
+            ddd.AppendFormat("<color={1}>[{0}]</color>", str, color);
             return ddd;
         }
 
