@@ -28,13 +28,13 @@ namespace Bramevan.Core
         }
 
         private readonly Dictionary<string, Assembly> _assemblies = new Dictionary<string, Assembly>();
-        private readonly UnOrderMultiMapSet<Type, Type> _mapSet = new UnOrderMultiMapSet<Type, Type>();
+        private readonly UnOrderMultiMapSet<Type, Type> _typesByAttribute = new UnOrderMultiMapSet<Type, Type>();
         private Queue<Entity> _updates = new Queue<Entity>();
         private Queue<Entity> _updates2 = new Queue<Entity>();
         private Queue<Entity> _lateUpdates = new Queue<Entity>();
         private Queue<Entity> _lateUpdates2 = new Queue<Entity>();
-        private readonly Map<Entity, Map<CustomMethodType, List<MethodInfo>>> currEntity = new Map<Entity, Map<CustomMethodType, List<MethodInfo>>>();
-        private readonly Map<Type, Map<CustomMethodType, List<MethodInfo>>> allEntityMethodName = new Map<Type, Map<CustomMethodType, List<MethodInfo>>>();
+        private readonly Map<Entity, Map<CustomMethodType, List<MethodInfo>>> entityMethods = new Map<Entity, Map<CustomMethodType, List<MethodInfo>>>();
+        private readonly Map<Type, Map<CustomMethodType, List<MethodInfo>>> typeMethods = new Map<Type, Map<CustomMethodType, List<MethodInfo>>>();
         /// <summary>
         /// Only assemblies already loaded when the instance is first created are recorded.
         /// </summary>
@@ -75,7 +75,7 @@ namespace Bramevan.Core
             {
                 foreach (SystemBaseAttribute attribute in type.GetCustomAttributes<SystemBaseAttribute>())
                 {
-                    this._mapSet.Add(attribute.AttributeType, type);
+                    this._typesByAttribute.Add(attribute.AttributeType, type);
                 }
             }
         }
@@ -85,12 +85,12 @@ namespace Bramevan.Core
         /// </summary>
         public HashSet<Type> GetTypes(Type systemAttributeType)
         {
-            if (!this._mapSet.ContainsKey(systemAttributeType))
+            if (!this._typesByAttribute.ContainsKey(systemAttributeType))
             {
                 return new HashSet<Type>();
             }
 
-            return this._mapSet[systemAttributeType];
+            return this._typesByAttribute[systemAttributeType];
         }
 
         public List<Type> GetTypes()
@@ -107,23 +107,23 @@ namespace Bramevan.Core
         public Map<CustomMethodType, List<MethodInfo>> GetCustomMethod(Entity component)
         {
             Type type = component.GetType();
-            if (this.allEntityMethodName.TryGetValue(type, out Map<CustomMethodType, List<MethodInfo>> _methodName))
+            if (this.typeMethods.TryGetValue(type, out Map<CustomMethodType, List<MethodInfo>> methodMap))
             {
-                return _methodName;
+                return methodMap;
             }
 
-            _methodName = new Map<CustomMethodType, List<MethodInfo>>();
+            methodMap = new Map<CustomMethodType, List<MethodInfo>>();
             // Only public methods are scanned, including inherited and static ones.
             MethodInfo[] methods = type.GetMethods();
             for (int i = 0; i < methods.Length; i++)
             {
                 // A method may carry several marks and is listed once under each.
-                foreach (CustomMethod iCustomMethod in methods[i].GetCustomAttributes<CustomMethod>())
+                foreach (CustomMethod customMethod in methods[i].GetCustomAttributes<CustomMethod>())
                 {
-                    if (!_methodName.TryGetValue(iCustomMethod.CustomMethodType, out var list))
+                    if (!methodMap.TryGetValue(customMethod.CustomMethodType, out var list))
                     {
                         list = new List<MethodInfo>();
-                        _methodName.Add(iCustomMethod.CustomMethodType, list);
+                        methodMap.Add(customMethod.CustomMethodType, list);
                     }
 
                     list.Add(methods[i]);
@@ -131,8 +131,8 @@ namespace Bramevan.Core
             }
 
             // The cache is filled once per type and never cleared.
-            this.allEntityMethodName.Add(type, _methodName);
-            return _methodName;
+            this.typeMethods.Add(type, methodMap);
+            return methodMap;
         }
 
         public void RegisterSystem(Entity component, bool isRegister = true)
@@ -145,24 +145,24 @@ namespace Bramevan.Core
 
             // Registering again is ignored, and an entity still queued from an earlier registration
             // is not queued again, so an entity is never queued twice.
-            if (this.currEntity.ContainsKey(component))
+            if (this.entityMethods.ContainsKey(component))
             {
                 return;
             }
 
             // The map is the per-type cache and is shared by all entities of that type.
-            Map<CustomMethodType, List<MethodInfo>> methodName = GetCustomMethod(component);
-            this.currEntity.Add(component, methodName);
+            Map<CustomMethodType, List<MethodInfo>> methodMap = GetCustomMethod(component);
+            this.entityMethods.Add(component, methodMap);
 
-            methodName.Begin();
-            while (methodName.Next())
+            methodMap.Begin();
+            while (methodMap.Next())
             {
-                if (methodName.Key == CustomMethodType.Update && !this._updates.Contains(component) && !this._updates2.Contains(component))
+                if (methodMap.Key == CustomMethodType.Update && !this._updates.Contains(component) && !this._updates2.Contains(component))
                 {
                     this._updates.Enqueue(component);
                 }
 
-                if (methodName.Key == CustomMethodType.LateUpdate && !this._lateUpdates.Contains(component) && !this._lateUpdates2.Contains(component))
+                if (methodMap.Key == CustomMethodType.LateUpdate && !this._lateUpdates.Contains(component) && !this._lateUpdates2.Contains(component))
                 {
                     this._lateUpdates.Enqueue(component);
                 }
@@ -174,21 +174,21 @@ namespace Bramevan.Core
         /// disposed, and Dispatch then finds nothing to call. Registering it again does not queue it
         /// a second time.
         /// </summary>
-        public void Remove(Entity instanceId)
+        public void Remove(Entity entity)
         {
-            this.currEntity.Remove(instanceId);
+            this.entityMethods.Remove(entity);
         }
 
-        public Map<CustomMethodType, List<MethodInfo>> Get(Entity instanceId)
+        public Map<CustomMethodType, List<MethodInfo>> Get(Entity entity)
         {
             Map<CustomMethodType, List<MethodInfo>> dict = null;
-            this.currEntity.TryGetValue(instanceId, out dict);
+            this.entityMethods.TryGetValue(entity, out dict);
             return dict;
         }
 
-        public bool IsRegister(Entity instanceId)
+        public bool IsRegister(Entity entity)
         {
-            return this.currEntity.ContainsKey(instanceId);
+            return this.entityMethods.ContainsKey(entity);
         }
 
         public void Awake(Entity component, params object[] data)
@@ -215,12 +215,12 @@ namespace Bramevan.Core
                 return;
             }
 
-            if (methodDict.TryGetValue(customMethodType, out List<MethodInfo> _methodInfos))
+            if (methodDict.TryGetValue(customMethodType, out List<MethodInfo> methodInfos))
             {
-                for (int i = 0; i < _methodInfos.Count; i++)
+                for (int i = 0; i < methodInfos.Count; i++)
                 {
                     // The data array must match each method's parameters, or Invoke throws.
-                    _methodInfos[i].Invoke(component, data);
+                    methodInfos[i].Invoke(component, data);
                 }
             }
         }
