@@ -125,17 +125,17 @@ namespace Bramevan.Core
             curve1.BSLt = 0;
             // An integer from -10 to 9 times 30 gives a shift of -300 to 270, shared by both
             // points so the path bends one way.
-            var num1 = Random.Range(-10, 10) * 30;
+            var shift = Random.Range(-10, 10) * 30;
 
             Vector3 it1 = (target - bs1).normalized;
             it1 = new Vector3(Random.Range(-100, 100), Random.Range(-100, 100));
-            curve1.it = it1.x + num1 + curve1.t;
+            curve1.it = it1.x + shift + curve1.t;
             curve1.ot = it1.y + curve1.v + 10;
             CurveInfo curve2 = new CurveInfo();
             curve2.t = target.x;
             curve2.v = target.y;
             Vector3 it2 = (bs1 - target).normalized;
-            curve2.it = it2.x + num1 + curve2.t;
+            curve2.it = it2.x + shift + curve2.t;
             curve2.ot = it2.y + curve2.v + 10;
             curve2.BSLt = 1;
             aCurve.CurveInfos = new List<CurveInfo>();

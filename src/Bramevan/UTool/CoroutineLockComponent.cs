@@ -160,9 +160,9 @@ namespace Bramevan.UTool
             }
         }
 
-        public void NextFrameRun(CoroutineLock key)
+        public void NextFrameRun(CoroutineLock coroutineLock)
         {
-            nextFrameRun.Enqueue(key);
+            nextFrameRun.Enqueue(coroutineLock);
         }
 
         public void Notify(long key, string keyName, int count)

@@ -24,9 +24,9 @@ namespace Bramevan.UTool
         /// </summary>
         private static StringBuilder ColorLog(object str, string color)
         {
-            StringBuilder ddd = new StringBuilder();
-            ddd.AppendFormat("<color={1}>[{0}]</color>", str, color);
-            return ddd;
+            StringBuilder builder = new StringBuilder();
+            builder.AppendFormat("<color={1}>[{0}]</color>", str, color);
+            return builder;
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Bramevan.UTool
     /// </summary>
     public class GameObjectPool : IGObjectPoolInterface, IDisposable
     {
-        DelayHide _loopDelayHide;
+        DelayHide _delayHide;
 
         GameObject _own;
 
@@ -84,7 +84,7 @@ namespace Bramevan.UTool
         {
             // Returns at once when the object has no DelayHide component. The component is read in
             // ActiveObj, so ActiveObj must run first.
-            if (_loopDelayHide != null) await TimerComponent.Instance.WaitAsync((int)(_loopDelayHide.delayTime * 1000));
+            if (_delayHide != null) await TimerComponent.Instance.WaitAsync((int)(_delayHide.delayTime * 1000));
         }
 
         public TimerEntity DestroyTimer { get; set; }
@@ -100,7 +100,7 @@ namespace Bramevan.UTool
         {
             // Read on every activation because the same pool entry may be given a different object
             // via SetGameObject.
-            _loopDelayHide = own.GetComponent<DelayHide>();
+            _delayHide = own.GetComponent<DelayHide>();
             own.SetActive(true);
         }
 
