@@ -72,9 +72,9 @@ namespace Core.Utility
         /// </summary>
         public long Encryption(float v)
         {
-            long v1 = (long)(v * jingDu);
+            long scaled = (long)(v * jingDu);
             _key = random.Next(1, int.MaxValue);
-            return v1 ^ _key;
+            return scaled ^ _key;
         }
         
         public static explicit operator EncryptionFloat(float value)

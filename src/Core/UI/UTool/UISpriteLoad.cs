@@ -13,9 +13,9 @@ namespace Core.UI.UTool
         /// </summary>
         public async void Load(string assetName, Action<UnityEngine.UI.UILoadSpriteHand> callBack)
         {
-            AssetHandle obj = await Singleton<AssetBundleLoadManager>.Instance.LoadAssetAsyncTask<Sprite>(assetName + ".png");
+            AssetHandle handle = await Singleton<AssetBundleLoadManager>.Instance.LoadAssetAsyncTask<Sprite>(assetName + ".png");
 
-            if (obj == null)
+            if (handle == null)
             {
                 callBack?.Invoke(null);
 
@@ -23,12 +23,12 @@ namespace Core.UI.UTool
             else
             {
                 // Only logs when the sprite has no texture. The handle is still passed on.
-                if (obj.GetSprite().texture == null)
+                if (handle.GetSprite().texture == null)
                 {
                     Debug.LogError($"没有主图片{assetName}");
                 }
 
-                callBack?.Invoke(obj);
+                callBack?.Invoke(handle);
             }
         }
     }

@@ -184,44 +184,44 @@ namespace Core.UI.UTool.UITween
         /// The target is handed on as a plain Object, and each tween kind resolves its own
         /// component from it.
         /// </summary>
-        public void Play(UITweenController UITweenController,UnityEngine.Object RectTransform, float allTime, bool isFallBack)
+        public void Play(UITweenController UITweenController,UnityEngine.Object target, float allTime, bool isFallBack)
         {
             switch (TweenType)
             {
                 case TweenType.RectTransform:
-                    TweenBasic?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    TweenBasic?.Play(UITweenController,target, allTime, isFallBack);
                     break;
 
                 case TweenType.CanvasGroup:
-                    TweenCanvasGroup?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    TweenCanvasGroup?.Play(UITweenController,target, allTime, isFallBack);
                     break;
 
                 case TweenType.Graphic:
-                    TweenGraphic?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    TweenGraphic?.Play(UITweenController,target, allTime, isFallBack);
                     break;
                 case TweenType.PlayFx:
-                    TweenPlayFx?.Play(UITweenController,RectTransform, allTime, isFallBack);
+                    TweenPlayFx?.Play(UITweenController,target, allTime, isFallBack);
                     break;
             }
         }
 
-        public void Rest(UITweenController uITweenController, UnityEngine.Object RectTransform)
+        public void Rest(UITweenController uITweenController, UnityEngine.Object target)
         {
             switch (TweenType)
             {
                 case TweenType.RectTransform:
-                    TweenBasic?.Rest(uITweenController, RectTransform);
+                    TweenBasic?.Rest(uITweenController, target);
                     break;
 
                 case TweenType.CanvasGroup:
-                    TweenCanvasGroup?.Rest(uITweenController, RectTransform);
+                    TweenCanvasGroup?.Rest(uITweenController, target);
                     break;
 
                 case TweenType.Graphic:
-                    TweenGraphic?.Rest(uITweenController, RectTransform);
+                    TweenGraphic?.Rest(uITweenController, target);
                     break;
                 case TweenType.PlayFx:
-                    TweenPlayFx?.Rest(uITweenController, RectTransform);
+                    TweenPlayFx?.Rest(uITweenController, target);
                     break;
             }
         }
@@ -265,7 +265,7 @@ namespace Core.UI.UTool.UITween
 
         protected float _addTime;
 
-        public void Play(UITweenController uiTweenController,UnityEngine.Object RectTransform, float allTime, bool isFallBack)
+        public void Play(UITweenController uiTweenController,UnityEngine.Object target, float allTime, bool isFallBack)
         {
             // Before the delay passes, the tween does nothing. With fall back on, it also resets
             // to its start state, which makes scrubbing backwards work.
@@ -273,25 +273,25 @@ namespace Core.UI.UTool.UITween
             {
                 if (isFallBack)
                 {
-                    Rest(uiTweenController,RectTransform);
+                    Rest(uiTweenController,target);
                 }
 
                 return;
             }
 
-            ProPlay(uiTweenController,RectTransform, allTime - delay);
+            ProPlay(uiTweenController,target, allTime - delay);
         }
 
-        protected virtual void ProPlay(UITweenController uiTweenController,UnityEngine.Object RectTransform, float allTime)
+        protected virtual void ProPlay(UITweenController uiTweenController,UnityEngine.Object target, float allTime)
         {
         }
 
-        public void Rest(UITweenController uiTweenController, UnityEngine.Object RectTransform)
+        public void Rest(UITweenController uiTweenController, UnityEngine.Object target)
         {
-            ProRest(uiTweenController,RectTransform);
+            ProRest(uiTweenController,target);
         }
 
-        protected virtual void ProRest(UITweenController uiTweenController, UnityEngine.Object RectTransform)
+        protected virtual void ProRest(UITweenController uiTweenController, UnityEngine.Object target)
         {
         }
 
@@ -366,8 +366,7 @@ namespace Core.UI.UTool.UITween
             switch (TweenLerpType)
             {
                 case TweenLerpType.Default:
-                    var v3 = Vector3.Lerp(Start, End, t);
-                    SetValue(rectTransform, v3);
+                    SetValue(rectTransform, Vector3.Lerp(Start, End, t));
                     break;
 
                 case TweenLerpType.Curve:
@@ -414,8 +413,7 @@ namespace Core.UI.UTool.UITween
             switch (TweenLerpType)
             {
                 case TweenLerpType.Default:
-                    var v3 = Start;
-                    SetValue(rectTransform, v3);
+                    SetValue(rectTransform, Start);
                     break;
 
                 case TweenLerpType.Curve:
@@ -446,18 +444,18 @@ namespace Core.UI.UTool.UITween
         {
             // Accepts either a CanvasGroup or a GameObject that carries one. Anything else gives
             // null, and the tween is skipped.
-            var rct = CanvasGroup as UnityEngine.CanvasGroup;
+            var canvasGroup = CanvasGroup as UnityEngine.CanvasGroup;
 
-            if (rct == null)
+            if (canvasGroup == null)
             {
                 var go = CanvasGroup as GameObject;
                 if (go != null)
                 {
-                    rct = go.GetComponent<UnityEngine.CanvasGroup>();
+                    canvasGroup = go.GetComponent<UnityEngine.CanvasGroup>();
                 }
             }
 
-            return rct;
+            return canvasGroup;
         }
 
         protected override void ProPlay(UITweenController UITweenController,UnityEngine.Object CanvasGroup, float allTime)
@@ -525,28 +523,28 @@ namespace Core.UI.UTool.UITween
 
         public AnimationCurve startX = new AnimationCurve();
 
-        public Graphic GetCanvasGroup(UnityEngine.Object CanvasGroup)
+        public Graphic GetCanvasGroup(UnityEngine.Object target)
         {
-            var rct = CanvasGroup as Graphic;
+            var graphic = target as Graphic;
 
-            if (rct == null)
+            if (graphic == null)
             {
-                var go = CanvasGroup as GameObject;
+                var go = target as GameObject;
                 if (go != null)
                 {
-                    rct = go.GetComponent<Graphic>();
+                    graphic = go.GetComponent<Graphic>();
                 }
             }
 
-            return rct;
+            return graphic;
         }
 
-        protected override void ProPlay(UITweenController UITweenController, UnityEngine.Object CanvasGroup, float allTime)
+        protected override void ProPlay(UITweenController UITweenController, UnityEngine.Object target, float allTime)
         {
 
-            var group = GetCanvasGroup(CanvasGroup);
+            var graphic = GetCanvasGroup(target);
 
-            if (group == null)
+            if (graphic == null)
             {
                 return;
             }
@@ -555,30 +553,24 @@ namespace Core.UI.UTool.UITween
 
             if (t > 1 || float.IsNaN(t)) t = 1;
 
-            var final = new Color();
-
             // The curve gives the blend weight between the two colours, not the alpha channel. It
             // is used whatever the lerp setting.
-            var alpha = startX.Evaluate(t);
+            var weight = startX.Evaluate(t);
 
-            final = Color.Lerp(startColor, endColor, alpha);
-
-
-
-            group.color = final;
+            graphic.color = Color.Lerp(startColor, endColor, weight);
         }
 
 
-        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object CanvasGroup)
+        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object target)
         {
-            var group = GetCanvasGroup(CanvasGroup);
-            if (group == null)
+            var graphic = GetCanvasGroup(target);
+            if (graphic == null)
             {
                 return;
             }
 
             // Reset uses startColor directly and does not read the curve.
-            group.color = startColor;
+            graphic.color = startColor;
         }
     }
 
@@ -586,27 +578,27 @@ namespace Core.UI.UTool.UITween
     public class TweenPlayFx : TweenBasic
     {
 
-        public GameObject GetCanvasGroup(UnityEngine.Object CanvasGroup)
+        public GameObject GetCanvasGroup(UnityEngine.Object target)
         {
-            var rct = CanvasGroup as GameObject;
+            var gameObject = target as GameObject;
 
-            if (rct == null)
+            if (gameObject == null)
             {
-                var go = CanvasGroup as GameObject;
+                var go = target as GameObject;
                 if (go != null)
                 {
-                    rct = go;
+                    gameObject = go;
                 }
             }
 
-            return rct;
+            return gameObject;
         }
 
-        protected override void ProPlay(UITweenController uiTweenController, UnityEngine.Object CanvasGroup, float allTime)
+        protected override void ProPlay(UITweenController uiTweenController, UnityEngine.Object target, float allTime)
         {
-            var group = GetCanvasGroup(CanvasGroup);
+            var gameObject = GetCanvasGroup(target);
 
-            if (group == null)
+            if (gameObject == null)
             {
                 return;
             }
@@ -617,21 +609,21 @@ namespace Core.UI.UTool.UITween
             if (!data.isPalyFx)
             {
                 //播放特效
-                var all = group.transform.GetComponentsInChildren<ParticleSystem>();
+                var particleSystems = gameObject.transform.GetComponentsInChildren<ParticleSystem>();
                 data.isPalyFx = true;
 
-                for (int i = 0; i < all.Length; i++)
+                for (int i = 0; i < particleSystems.Length; i++)
                 {
                     // Stop and clear first so an effect still playing starts over from empty.
                     // Passing false limits this to each system found, not its children, and
                     // GetComponentsInChildren already lists every nested system.
-                    all[i].Stop(); all[i].Clear(false); 
-                    all[i].Play(false);
+                    particleSystems[i].Stop(); particleSystems[i].Clear(false); 
+                    particleSystems[i].Play(false);
                 }
             }
         }
 
-        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object CanvasGroup)
+        protected override void ProRest(UITweenController uiTweenController, UnityEngine.Object target)
         {
             // Only clears the flag. Particles already playing are not stopped.
             var data = uiTweenController.GetCacheData<TweenPlayFxCacheData>(this);

@@ -28,7 +28,7 @@ namespace Core.UI.UTool.UITween
         /// <summary>
         /// Holds one cache object per tween, created on first request and kept across plays.
         /// </summary>
-        private Map<TweenBasic, TweenCacheDataBasic> _currPayCacheData =
+        private Map<TweenBasic, TweenCacheDataBasic> _currPlayCacheData =
             new Map<TweenBasic, TweenCacheDataBasic>();
 
         public bool isLoop;
@@ -52,13 +52,13 @@ namespace Core.UI.UTool.UITween
         /// </summary>
         public T GetCacheData<T>(TweenBasic tweenBasic) where T : TweenCacheDataBasic, new()
         {
-            if (_currPayCacheData.TryGetValue(tweenBasic, out var reqTweenCacheDataBasic))
+            if (_currPlayCacheData.TryGetValue(tweenBasic, out var cacheData))
             {
-                return reqTweenCacheDataBasic as T;
+                return cacheData as T;
             }
 
             T t = new T();
-            _currPayCacheData.Add(tweenBasic, t);
+            _currPlayCacheData.Add(tweenBasic, t);
             return t;
         }
 
