@@ -59,9 +59,9 @@ namespace Core.UI.UTool.UITween
                 return;
             }
 
-            // Progress is capped at 1 but has no lower bound. For example, _inverseDuration 0.5 and
+            // Progress is capped at 1 but has no lower bound. For example, _addTime 0.5 and
             // allTime 3 give 1.5, which is clamped to 1.
-            float t = _inverseDuration * allTime;
+            float t = _addTime * allTime;
             if (t > 1 || float.IsNaN(t))
             {
                 t = 1;

@@ -43,9 +43,9 @@ namespace Core.UI.UTool.UITween
                 return;
             }
 
-            // Clamped only from above. For example, _inverseDuration 0.25 and allTime 2 give 0.5, while
+            // Clamped only from above. For example, _addTime 0.25 and allTime 2 give 0.5, while
             // 0.75 and 2 give 1.5, which becomes 1.
-            float t = _inverseDuration * allTime;
+            float t = _addTime * allTime;
             if (t > 1 || float.IsNaN(t))
             {
                 t = 1;
