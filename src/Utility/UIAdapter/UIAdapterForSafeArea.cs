@@ -57,7 +57,7 @@ namespace Utility.UIAdapter
              // Converts screen pixels to reference units, blending the height and width scales by
              // matchWidthOrHeight. With match 1, reference height 750 and screen height 1125, one
              // pixel is about 0.667 units.
-             var num4 = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height - _canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
+             var pixelToCanvas = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height - _canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
 
             if(anchorPointType==AnchorPointType.Left)
             {
@@ -71,7 +71,7 @@ namespace Utility.UIAdapter
                     }
                     else
                     {
-                        myRectTransform.anchoredPosition = new Vector2(anchoredPosition.x + safeArea.xMin * num4, anchoredPosition.y);
+                        myRectTransform.anchoredPosition = new Vector2(anchoredPosition.x + safeArea.xMin * pixelToCanvas, anchoredPosition.y);
                     }
                   
                 }
@@ -88,7 +88,7 @@ namespace Utility.UIAdapter
                     }
                     else
                     {
-                        myRectTransform.anchoredPosition = new Vector2(anchoredPosition.x - (Screen.width - safeArea.xMax) * num4, anchoredPosition.y);
+                        myRectTransform.anchoredPosition = new Vector2(anchoredPosition.x - (Screen.width - safeArea.xMax) * pixelToCanvas, anchoredPosition.y);
                     }
 
                 }

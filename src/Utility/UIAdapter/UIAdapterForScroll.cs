@@ -63,27 +63,27 @@ namespace Utility.UIAdapter
         private void Execution()
         {
             var canvasRct = _canvasScaler.GetComponent<RectTransform>();
-            var num1 = canvasRct.sizeDelta.x / canvasRct.sizeDelta.y;
-            var num2 = _canvasScaler.referenceResolution.x / _canvasScaler.referenceResolution.y;
+            var canvasAspect = canvasRct.sizeDelta.x / canvasRct.sizeDelta.y;
+            var referenceAspect = _canvasScaler.referenceResolution.x / _canvasScaler.referenceResolution.y;
 
-            if (num1 > num2)
+            if (canvasAspect > referenceAspect)
             {
                 if (leftUseSafeArea)
                 {
                     var safeArea = Screen.safeArea;
-                    var num4 = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height -_canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
+                    var pixelToCanvas = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height -_canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
 
                     // The left edge moves right by the inset in canvas units.
-                    myRectTransform.offsetMin = new Vector2(offsetMin.x +safeArea.xMin * num4 / magnification, offsetMin.y);
+                    myRectTransform.offsetMin = new Vector2(offsetMin.x +safeArea.xMin * pixelToCanvas / magnification, offsetMin.y);
                 }
 
                 if (rightUseSafeArea)
                 {
                     var safeArea = Screen.safeArea;
-                    var num6 = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height - _canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
+                    var pixelToCanvas = _canvasScaler.referenceResolution.y * _canvasScaler.matchWidthOrHeight / Screen.height - _canvasScaler.referenceResolution.x * (_canvasScaler.matchWidthOrHeight - 1f) / Screen.width;
 
                     // The right edge moves left by the right inset, the screen width past xMax.
-                    myRectTransform.offsetMax = new Vector2(offsetMax.x - (Screen.width - safeArea.xMax) * num6 / magnification, offsetMax.y);
+                    myRectTransform.offsetMax = new Vector2(offsetMax.x - (Screen.width - safeArea.xMax) * pixelToCanvas / magnification, offsetMax.y);
                 }
             }
 
