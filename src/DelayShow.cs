@@ -14,7 +14,7 @@ public class DelayShow : MonoBehaviour
     public void Init()
     {
         this.gameObject.SetActive(false);
-        TimerComponent.Instance.AddTimer((long)(int)(delayTime * 1000f), () =>
+        TimerComponent.Instance.AddTimer((int)(delayTime * 1000f), () =>
         {
             // Clears the trail so that it does not draw a line from the position the object had
             // while it was hidden.

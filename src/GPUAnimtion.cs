@@ -393,12 +393,12 @@ public class GPUAnimtion
     private float4x4 LerpTransform(float4x4 valueA, float4x4 valueB, float t)
     {
         float3 locA = new float3(valueA.c3.x, valueA.c3.y, valueA.c3.z);
-        quaternion rotA = (quaternion)new quaternion(valueA);
+        quaternion rotA = new quaternion(valueA);
         float3 locB = new float3(valueB.c3.x, valueB.c3.y, valueB.c3.z);
-        quaternion rotB = (quaternion)new quaternion(valueB);
+        quaternion rotB = new quaternion(valueB);
 
         float3 position = math.lerp(locA, locB, t);
-        quaternion rotInterp = (quaternion)(Quaternion)math.slerp(rotA, rotB, t);
+        quaternion rotInterp = math.slerp(rotA, rotB, t);
 
         return float4x4.TRS(position, rotInterp, new float3(1, 1, 1));
     }

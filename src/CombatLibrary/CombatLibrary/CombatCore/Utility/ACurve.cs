@@ -20,7 +20,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
         {
             this.CurveInfos = new List<CurveInfo>();
             // The input array is copied, so later edits to it do not affect the curve.
-            this.CurveInfos.AddRange((IEnumerable<CurveInfo>)curveInfos);
+            this.CurveInfos.AddRange(curveInfos);
             // Hermite evaluation is the default; set CurveType afterwards to use Bezier.
             this.CurveType = CurveType.HYT;
         }
@@ -143,7 +143,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
                 {
                     if (i - 1 < 0)
                     {
-                        return (float) this.CurveInfos[i].v;
+                        return this.CurveInfos[i].v;
                     }
                     start = this.CurveInfos[i - 1];
                     end = this.CurveInfos[i];
@@ -154,13 +154,13 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
             //end位置是0，则是说明当前时间进度已经超出了配置最大时间
             if (end.t == 0)
             {
-                return (float) this.CurveInfos[this.CurveInfos.Count - 1].v;
+                return this.CurveInfos[this.CurveInfos.Count - 1].v;
             }
 
-            Vector2 startPoint = new Vector2((float) start.t, (float) start.v);
-            Vector2 startTangent = new Vector2((float) start.it, (float) start.ot);
-            Vector2 endPoint = new Vector2((float) end.t, (float) end.v);
-            Vector2 endTangent = new Vector2((float) end.it, (float) end.ot);
+            Vector2 startPoint = new Vector2(start.t, start.v);
+            Vector2 startTangent = new Vector2(start.it, start.ot);
+            Vector2 endPoint = new Vector2(end.t, end.v);
+            Vector2 endTangent = new Vector2(end.it, end.ot);
 
             // Rescales t into the segment, e.g. keys at 2 and 4 with t = 3 give 0.5.
             t = (t - start.t) / (end.t - start.t);
@@ -191,7 +191,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
                 {
                     if (i - 1 < 0)
                     {
-                        return (float) this.CurveInfos[i].v;
+                        return this.CurveInfos[i].v;
                     }
                     start = this.CurveInfos[i - 1];
                     end = this.CurveInfos[i];
@@ -202,11 +202,11 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
             //end位置是0，则是说明当前时间进度已经超出了配置最大时间
             if (end.t == 0)
             {
-                return (float) this.CurveInfos[this.CurveInfos.Count - 1].v;
+                return this.CurveInfos[this.CurveInfos.Count - 1].v;
             }
 
             // Equal key times give a zero span and divide by zero.
-            float time = (float) (end.t - start.t);
+            float time = end.t - start.t;
             // Normalises t into the segment, e.g. keys at 2 and 4 with t = 3 give 0.5.
             t = (t - start.t) / time;
             // Tangents are scaled by the span so slopes stay per unit of original time.
@@ -223,7 +223,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore.Utility
             float m1 = t3 - t2;
             float p1 = -2 * t3 + 3 * t2;
 
-            return p0 * (float) start.v + m0 * startTangent + m1 * endTangent + p1 * (float) end.v;
+            return p0 * start.v + m0 * startTangent + m1 * endTangent + p1 * end.v;
         }
     }
 }
