@@ -54,11 +54,11 @@ public class GPUAnimtion
             unityQuaternion = Quaternion.identity;
             return;
         }
-        GpuEcsCurrentAttachmentAnchorBufferElement transform = gpuEcsCurrentAttachmentAnchors[index];
-        float3 ppp = transform.currentTransform.TransformPoint(float3.zero);
-        pos = new Vector3(ppp.x, ppp.y, ppp.z);
-        var kkkk = transform.currentTransform.TransformRotation(quaternion.identity).value;
-        unityQuaternion = new Quaternion(kkkk.x, kkkk.y, kkkk.z, kkkk.w);
+        GpuEcsCurrentAttachmentAnchorBufferElement anchor = gpuEcsCurrentAttachmentAnchors[index];
+        float3 position = anchor.currentTransform.TransformPoint(float3.zero);
+        pos = new Vector3(position.x, position.y, position.z);
+        var rotation = anchor.currentTransform.TransformRotation(quaternion.identity).value;
+        unityQuaternion = new Quaternion(rotation.x, rotation.y, rotation.z, rotation.w);
     }
 
     public void Update()
@@ -110,10 +110,10 @@ public class GPUAnimtion
         };
 
         int startAnimationId = 0;
-        var dd = gpuEcsAnimatorBehaviour.GetComponent<GpuEcsAnimatorInitializerBehaviour>();
-        if (dd != null)
+        var initializer = gpuEcsAnimatorBehaviour.GetComponent<GpuEcsAnimatorInitializerBehaviour>();
+        if (initializer != null)
         {
-            startAnimationId = dd.GetInitialAnimationID();
+            startAnimationId = initializer.GetInitialAnimationID();
         }
         gpuEcsAnimatorInitialized = new GpuEcsAnimatorInitializedComponent { initialized = false };
         gpuEcsAnimatorControl = new GpuEcsAnimatorControlComponent
