@@ -25,20 +25,20 @@ public class TetsFx : MonoBehaviour
             {
                 // World position to cell index assuming 10 units per cell; the int cast truncates
                 // toward zero, so -5 and 5 both map to cell 0.
-                var x1 = (int)transform.position.x / 10;
-                var y1 = (int)transform.position.z / 10;
-                var x = 6;
-                var y = 10;
-                var wFxMapInfos = new WFXMapInfo[x,y];
+                var cellX = (int)transform.position.x / 10;
+                var cellY = (int)transform.position.z / 10;
+                var width = 6;
+                var height = 10;
+                var wFxMapInfos = new WFXMapInfo[width,height];
                 var huiTuiMap =new  List<WFXMapInfo>();
-                for (int i = 0; i < x; i++)
+                for (int i = 0; i < width; i++)
                 {
-                    for (int j = 0; j < y; j++)
+                    for (int j = 0; j < height; j++)
                     {
                         // The window runs from 2 cells left and 3 cells below the current cell,
                         // e.g. cell (4, 4) covers x 2..7, y 1..10.
-                        var nowX = x1 + i-2;
-                        var nowY = y1 + j-3;
+                        var nowX = cellX + i-2;
+                        var nowY = cellY + j-3;
                         var index = nowX * 10000 + nowY;
                         WFXMapInfo map=null;
                         var resultMap = new WFXMapInfo();
@@ -63,7 +63,7 @@ public class TetsFx : MonoBehaviour
                         }
                     }
                 }
-                MyWfx.NewShengCheng(wFxMapInfos,huiTuiMap,x,y);
+                MyWfx.NewShengCheng(wFxMapInfos,huiTuiMap,width,height);
                 lastPos = transform.position;
             }
         }
