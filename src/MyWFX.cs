@@ -135,9 +135,9 @@ public class MyWFX : MonoBehaviour
             {
                 for (int j = 0; j < h; j++)
                 {
-                    var minMap = WfxMapInfos[i,j];
-                    minMap.excludeName.Clear();
-                    minMap.showName.Clear();
+                    var cell = WfxMapInfos[i,j];
+                    cell.excludeName.Clear();
+                    cell.showName.Clear();
                 }
             }
             // Propagation starts at (0,0) and spreads through empty cells only to their direct
@@ -152,15 +152,15 @@ public class MyWFX : MonoBehaviour
                     Debug.Log("没有有效数据生成地图");
                     yield break;
                 }
-                var minMap = _huiTuiMap[_huiTuiMap.Count - 1];
-                Debug.Log("回退"+ minMap.x+"__"+ minMap.y);
-                minMap.huiTuiName.Add(minMap.currShowName);
-                minMap.currShowName = null;
-                _huiTuiMap.Remove(minMap);
+                var lastMap = _huiTuiMap[_huiTuiMap.Count - 1];
+                Debug.Log("回退"+ lastMap.x+"__"+ lastMap.y);
+                lastMap.huiTuiName.Add(lastMap.currShowName);
+                lastMap.currShowName = null;
+                _huiTuiMap.Remove(lastMap);
             }
             else
             {
-                var isAll = false;
+                var hasEmptyCell = false;
                 WFXMapInfo minMap = null;
                 // The least-constrained-first rule: the empty cell with the fewest remaining
                 // candidates is filled next; ties keep the first cell found in column-major order.
@@ -172,7 +172,7 @@ public class MyWFX : MonoBehaviour
                         var tempMap = WfxMapInfos[i, j];
                         if (string.IsNullOrEmpty(tempMap.currShowName))
                         {
-                            isAll = true;
+                            hasEmptyCell = true;
                             if (tempMap.showName.Count < currMin)
                             {
                                 minMap = tempMap;
@@ -183,7 +183,7 @@ public class MyWFX : MonoBehaviour
                 }
 
 
-                if(!isAll)
+                if(!hasEmptyCell)
                 {
                     isFinish = true;
                     break;
@@ -205,10 +205,10 @@ public class MyWFX : MonoBehaviour
                             
                             // As in the branch above, the top cell's piece is banned and the cell
                             // is emptied and popped.
-                            var minMap2 = _huiTuiMap[_huiTuiMap.Count - 1];
-                            minMap2.huiTuiName.Add(minMap2.currShowName);
-                            minMap2.currShowName = null;
-                            _huiTuiMap.Remove(minMap2);
+                            var lastMap = _huiTuiMap[_huiTuiMap.Count - 1];
+                            lastMap.huiTuiName.Add(lastMap.currShowName);
+                            lastMap.currShowName = null;
+                            _huiTuiMap.Remove(lastMap);
                             continue;
                         }
                     }
@@ -279,7 +279,7 @@ public class MyWFX : MonoBehaviour
     private bool RandMap(int x,int y,string defName=null)
     {
         
-        var xy = WfxMapInfos[x, y];
+        var cell = WfxMapInfos[x, y];
 
         // The pool is every piece not excluded by neighbours nor already banned here by
         // backtracking, with weights summed for the draw.
@@ -288,7 +288,7 @@ public class MyWFX : MonoBehaviour
         for (int i = 0; i < allMapInfo.Count; i++)
         {
             var tile = allMapInfo[i];
-            if (!xy.excludeName.Contains(tile.root.name)&&!xy.huiTuiName.Contains(tile.root.name))
+            if (!cell.excludeName.Contains(tile.root.name)&&!cell.huiTuiName.Contains(tile.root.name))
             {
                 max += tile.gailu;
                 allName.Add(tile);
@@ -310,7 +310,7 @@ public class MyWFX : MonoBehaviour
                 index += allName[i].gailu;
                 if (ramdx < index)
                 {
-                    xy.currShowName = allName[i].root.name;
+                    cell.currShowName = allName[i].root.name;
                     return true;
                 }
             }
@@ -321,7 +321,7 @@ public class MyWFX : MonoBehaviour
         {
             // A forced name skips both the weight draw and the exclusion check, and only needs the
             // pool to be non-empty.
-            xy.currShowName = defName;
+            cell.currShowName = defName;
         }
 
         return true;
@@ -333,15 +333,15 @@ public class MyWFX : MonoBehaviour
         {
             return;
         }
-        WFXMapInfo tileMapInfo = WfxMapInfos[x,y];
+        WFXMapInfo cell = WfxMapInfos[x,y];
         // currFindMap marks visited cells so the recursive walk ends instead of bouncing between
         // neighbours.
-        if (currFindMap.Contains(tileMapInfo))
+        if (currFindMap.Contains(cell))
         {
             return;
         }
-        currFindMap.Add(tileMapInfo);
-        var currShowName = tileMapInfo.currShowName;
+        currFindMap.Add(cell);
+        var currShowName = cell.currShowName;
         //判断自己的上下左右
         List<TileMapInfo> allName=new List<TileMapInfo>();
         if (!string.IsNullOrEmpty(currShowName))
@@ -357,12 +357,12 @@ public class MyWFX : MonoBehaviour
         }
         else
         {
-            if (tileMapInfo.excludeName.Count > 0)
+            if (cell.excludeName.Count > 0)
             {
                 for (int i = 0; i < allMapInfo.Count; i++)
                 {
                     var tile = allMapInfo[i];
-                    if (!tileMapInfo.excludeName.Contains(tile.root.name))
+                    if (!cell.excludeName.Contains(tile.root.name))
                     {
                         allName.Add(tile);
                     }
@@ -376,13 +376,13 @@ public class MyWFX : MonoBehaviour
 
         // Argument order matches the type codes in SetHind: 0 left, 1 right, 2 up (y+1), 3 down
         // (y-1).
-        var c1 = SetHind(x - 1, y, allName,0);
-        var c2 = SetHind(x + 1, y, allName,1);
-        var c3 = SetHind(x, y + 1, allName,2);
-        var c4 = SetHind(x, y - 1, allName,3);
+        var leftOk = SetHind(x - 1, y, allName,0);
+        var rightOk = SetHind(x + 1, y, allName,1);
+        var upOk = SetHind(x, y + 1, allName,2);
+        var downOk = SetHind(x, y - 1, allName,3);
         
 
-        if (!c1 || !c2 || !c3 || !c4)
+        if (!leftOk || !rightOk || !upOk || !downOk)
         {
             isHuiTui = true;
         }
