@@ -56,9 +56,9 @@ public class MyWFX : MonoBehaviour
         {
             foreach (var old in WfxMapInfos)
             {
-                if (old.g != null)
+                if (old.tileObject != null)
                 {
-                    Destroy(old.g);
+                    Destroy(old.tileObject);
                 }
             }
         }
@@ -86,8 +86,8 @@ public class MyWFX : MonoBehaviour
         {
             if (allMapInfo[i].root.name.Equals("zhixian"))
             {
-                WfxMapInfos[startX, startY].g = GameObject.Instantiate(allMapInfo[i].root);
-                WfxMapInfos[startX, startY].g.transform.position = new Vector3(startX * xJg, 0, startY * yJg);
+                WfxMapInfos[startX, startY].tileObject = GameObject.Instantiate(allMapInfo[i].root);
+                WfxMapInfos[startX, startY].tileObject.transform.position = new Vector3(startX * xJg, 0, startY * yJg);
                 break;
             }
         }
@@ -222,12 +222,12 @@ public class MyWFX : MonoBehaviour
                         }
                     }
 
-                    if (minMap.g != null)
+                    if (minMap.tileObject != null)
                     {
-                        Destroy(minMap.g);
+                        Destroy(minMap.tileObject);
                     }
-                    minMap.g = GameObject.Instantiate(root);
-                    minMap.g.transform.position = new Vector3(minMap.px * xJg, 0, minMap.py * yJg);
+                    minMap.tileObject = GameObject.Instantiate(root);
+                    minMap.tileObject.transform.position = new Vector3(minMap.px * xJg, 0, minMap.py * yJg);
                 
                     // Yields one frame per placement so the level visibly builds up.
                     yield return new WaitForSeconds(0);

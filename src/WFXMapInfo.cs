@@ -23,7 +23,7 @@ public class WFXMapInfo
     /// <summary>
     /// 生成的地块实例
     /// </summary>
-    public GameObject g;
+    public GameObject tileObject;
 
     /// <summary>
     /// 放置的地块名，空表示未放置

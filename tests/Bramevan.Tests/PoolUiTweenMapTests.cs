@@ -321,8 +321,8 @@ public class PoolUiTweenMapTests
             {
                 var cell = wfx.WfxMapInfos[i, j];
                 Assert.False(string.IsNullOrEmpty(cell.currShowName));
-                Assert.True(cell.g != null);
-                Assert.Equal(new Vector3(i * 10, 0, j * 10), cell.g.transform.position);
+                Assert.True(cell.tileObject != null);
+                Assert.Equal(new Vector3(i * 10, 0, j * 10), cell.tileObject.transform.position);
                 Assert.Same(cell, wfx.currAllMapName[i * 10000 + j]);
             }
         }
