@@ -64,8 +64,7 @@ public class UDPForKCP : IKcpCallback, System.IDisposable
             return;
         }
 
-        byte[] buffer2;
-        buffer2 = buffer.Memory.Span.Slice(0, avalidLength).ToArray();
+        byte[] datagram = buffer.Memory.Span.Slice(0, avalidLength).ToArray();
         buffer.Dispose();
 
         // LockObject must be set whenever isLockSend is true, or lock throws.
@@ -74,18 +73,18 @@ public class UDPForKCP : IKcpCallback, System.IDisposable
             lock (LockObject)
             {
                 // A connected client sends to its own endpoint, and takes none here.
-                client.Send(buffer2, buffer2.Length, isConnect ? null : EndPoint);
+                client.Send(datagram, datagram.Length, isConnect ? null : EndPoint);
             }       
         }
         else
         {
             if (isConnect)
             {
-                client.Send(buffer2, buffer2.Length);
+                client.Send(datagram, datagram.Length);
             }
             else
             {
-                client.Send(buffer2, buffer2.Length, EndPoint);
+                client.Send(datagram, datagram.Length, EndPoint);
             }
         }
 
