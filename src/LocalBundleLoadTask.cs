@@ -17,13 +17,13 @@ public class LocalBundleLoadTask : BundleLoadBasic
     private void LoadBudnel()
     {
         string url = Singleton<AssetBundleLoadManager>.Instance.RootPersistentBundleURL + this.bundleName;
-        bool isOk = true;
-        // The persistent copy is preferred. Without it, the streaming copy is used, and isOk
-        // records which path was taken for the error log.
+        bool isPersistent = true;
+        // The persistent copy is preferred. Without it, the streaming copy is used, and
+        // isPersistent records which path was taken for the error log.
         if (!File.Exists(url))
         {
             url = Singleton<AssetBundleLoadManager>.Instance.RootStreamingBundleURL + this.bundleName;
-            isOk = false;
+            isPersistent = false;
         }
 
         this.url = url;
@@ -33,7 +33,7 @@ public class LocalBundleLoadTask : BundleLoadBasic
         {
             if (bundleReq.assetBundle == null)
             {
-                LogTool.Error(isOk.ToString() + " budnle空的" + url + "__" + this.bundleName);
+                LogTool.Error(isPersistent.ToString() + " budnle空的" + url + "__" + this.bundleName);
             }
 
             // LoadFinish is called even with a null bundle, leaving failure handling to the base
