@@ -24,12 +24,12 @@ public class AssetLoadTaskBasic : LoadTaskBasic
     /// <summary>
     /// 初始化
     /// </summary>
-    public void InitAsset<T>(AssetInfo bundleInfo, bool isUnloadType,
+    public void InitAsset<T>(AssetInfo assetInfo, bool isUnloadType,
         LoadAssetCallBackData loadEndCallBack
     ) where T : UnityEngine.Object
     {
         _isUnloadType = isUnloadType;
-        _assetInfo = bundleInfo;
+        _assetInfo = assetInfo;
         loadState = LoadState.Load;
         // The callback is queued before the load starts. A subclass that calls LoadFinish
         // synchronously inside StartLoadAsset still finds it; otherwise LoadAsset would log and
