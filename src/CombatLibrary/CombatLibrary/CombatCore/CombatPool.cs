@@ -31,11 +31,11 @@ namespace CombatLibrary.CombatLibrary.CombatCore
             _map.Clear();
         }
 
-        public void Recycle(T a)
+        public void Recycle(T item)
         {
-            if (a != null)
+            if (item != null)
             {
-                var key = a.GetHashCode();
+                var key = item.GetHashCode();
                 // Once count items are stored, further recycled items are dropped.
                 if (_map.Count >= count)
                 {
@@ -46,7 +46,7 @@ namespace CombatLibrary.CombatLibrary.CombatCore
                 {
                     return;
                 }
-                allPool.Add(a);
+                allPool.Add(item);
                 _map.Add(key);
             }
         }
