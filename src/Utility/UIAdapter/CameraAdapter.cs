@@ -34,9 +34,9 @@ namespace Utility.UIAdapter
             {
                 // The field of view never drops below 50, so wider screens keep the default
                 // instead of zooming in.
-                if (_designRatio / _ratio * _defaultFOV < 50)
+                if (_designRatio / _ratio * _defaultFOV < _defaultFOV)
                 {
-                    _camera.fieldOfView = 50;
+                    _camera.fieldOfView = _defaultFOV;
                 }
                 else
                 {
