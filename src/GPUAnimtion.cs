@@ -37,9 +37,9 @@ public class GPUAnimtion
     /// <summary>
     /// Only the clip changes; blend and speed factors keep their previous values.
     /// </summary>
-    public void SetAnimtionIndex(int animatorInfo)
+    public void SetAnimtionIndex(int animationID)
     {
-        gpuEcsAnimatorControl.animatorInfo.animationID = animatorInfo;
+        gpuEcsAnimatorControl.animatorInfo.animationID = animationID;
     }
 
     /// <summary>
