@@ -283,7 +283,7 @@ public class MyWFX : MonoBehaviour
 
         // The pool is every piece not excluded by neighbours nor already banned here by
         // backtracking, with weights summed for the draw.
-        List<TileMapInfo> allName=new List<TileMapInfo>();
+        List<TileMapInfo> candidates=new List<TileMapInfo>();
         int max = 0;
         for (int i = 0; i < allMapInfo.Count; i++)
         {
@@ -291,11 +291,11 @@ public class MyWFX : MonoBehaviour
             if (!cell.excludeName.Contains(tile.root.name)&&!cell.huiTuiName.Contains(tile.root.name))
             {
                 max += tile.gailu;
-                allName.Add(tile);
+                candidates.Add(tile);
             }
         }
 
-        if (allName.Count <= 0)
+        if (candidates.Count <= 0)
         {
             return false;
         }
@@ -305,12 +305,12 @@ public class MyWFX : MonoBehaviour
             // and 2..4 the second.
             int ramdx = _random.Next(0,max);
             var index = 0;
-            for (int i = 0; i < allName.Count; i++)
+            for (int i = 0; i < candidates.Count; i++)
             {
-                index += allName[i].gailu;
+                index += candidates[i].gailu;
                 if (ramdx < index)
                 {
-                    cell.currShowName = allName[i].root.name;
+                    cell.currShowName = candidates[i].root.name;
                     return true;
                 }
             }
@@ -343,7 +343,7 @@ public class MyWFX : MonoBehaviour
         currFindMap.Add(cell);
         var currShowName = cell.currShowName;
         //判断自己的上下左右
-        List<TileMapInfo> allName=new List<TileMapInfo>();
+        List<TileMapInfo> candidates=new List<TileMapInfo>();
         if (!string.IsNullOrEmpty(currShowName))
         {
             for (int i = 0; i < allMapInfo.Count; i++)
@@ -351,7 +351,7 @@ public class MyWFX : MonoBehaviour
                 var tile = allMapInfo[i];
                 if (currShowName.Equals(tile.root.name))
                 {
-                    allName.Add(tile);
+                    candidates.Add(tile);
                 }
             }
         }
@@ -364,22 +364,22 @@ public class MyWFX : MonoBehaviour
                     var tile = allMapInfo[i];
                     if (!cell.excludeName.Contains(tile.root.name))
                     {
-                        allName.Add(tile);
+                        candidates.Add(tile);
                     }
                 }
             }
             else
             {
-                allName.AddRange(allMapInfo);
+                candidates.AddRange(allMapInfo);
             }
         }
 
         // Argument order matches the type codes in SetHind: 0 left, 1 right, 2 up (y+1), 3 down
         // (y-1).
-        var leftOk = SetHind(x - 1, y, allName,0);
-        var rightOk = SetHind(x + 1, y, allName,1);
-        var upOk = SetHind(x, y + 1, allName,2);
-        var downOk = SetHind(x, y - 1, allName,3);
+        var leftOk = SetHind(x - 1, y, candidates,0);
+        var rightOk = SetHind(x + 1, y, candidates,1);
+        var upOk = SetHind(x, y + 1, candidates,2);
+        var downOk = SetHind(x, y - 1, candidates,3);
         
 
         if (!leftOk || !rightOk || !upOk || !downOk)
@@ -392,7 +392,7 @@ public class MyWFX : MonoBehaviour
     /// 设置位置数据
     /// </summary>
     /// <param name="type">0左边 1右边 2上边 3下边</param>
-    private bool SetHind(int x, int y, List<TileMapInfo> allName,int type)
+    private bool SetHind(int x, int y, List<TileMapInfo> candidates,int type)
     {
         // Off-grid neighbours impose no constraint.
         if (x < 0 || x >= w || y < 0 || y >= h)
@@ -407,33 +407,33 @@ public class MyWFX : MonoBehaviour
             // Union of what any candidate of the calling cell allows on this side, minus pieces
             // already excluded or banned for this cell.
             List<string> goCurrAllName = new List<string>();
-            for (int i = 0; i < allName.Count; i++)
+            for (int i = 0; i < candidates.Count; i++)
             {
 
-                var tileMapEx = allName[i];
-                List<GameObject> tempAll = null;
+                var tileMapEx = candidates[i];
+                List<GameObject> allowedOnSide = null;
                 switch (type)
                 {
                     case 0:
-                        tempAll = tileMapEx.zuo;
+                        allowedOnSide = tileMapEx.zuo;
                         break;
                     case 1:
-                        tempAll = tileMapEx.you;
+                        allowedOnSide = tileMapEx.you;
                         break;
                     case 2:
-                        tempAll = tileMapEx.shang;
+                        allowedOnSide = tileMapEx.shang;
                         break;
                     case 3:
-                        tempAll = tileMapEx.xia;
+                        allowedOnSide = tileMapEx.xia;
                         break;
                 }
-                for (int j = 0; j < tempAll.Count; j++)
+                for (int j = 0; j < allowedOnSide.Count; j++)
                 {
-                    if (!myMap.excludeName.Contains(tempAll[j].name)&&!myMap.huiTuiName.Contains(tempAll[j].name))
+                    if (!myMap.excludeName.Contains(allowedOnSide[j].name)&&!myMap.huiTuiName.Contains(allowedOnSide[j].name))
                     {
-                        if (!goCurrAllName.Contains(tempAll[j].name))
+                        if (!goCurrAllName.Contains(allowedOnSide[j].name))
                         {
-                            goCurrAllName.Add(tempAll[j].name);
+                            goCurrAllName.Add(allowedOnSide[j].name);
                         }
                     }
                 }
