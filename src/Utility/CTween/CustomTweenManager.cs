@@ -34,43 +34,43 @@ namespace Utility.CTween
 
         public static CustomVectorTween To(CustomGetter<Vector2> getter, CustomSetter<Vector2> setter, Vector2 endValue, float duration, GameObject target)
         {
-            CustomVectorTween ctv;
+            CustomVectorTween tween;
 
             // A reused tween still holds its previous settings until CustomInit runs.
             if (VectorTweenPool.Count > 0)
             {
-                ctv = VectorTweenPool.Dequeue();
+                tween = VectorTweenPool.Dequeue();
             }
             else
             {
-                ctv = new CustomVectorTween();
+                tween = new CustomVectorTween();
             }
 
-            ctv.CustomInit(getter, setter, endValue, duration, target);
+            tween.CustomInit(getter, setter, endValue, duration, target);
 
-            RuningVectorTweens.Add(ctv);
+            RuningVectorTweens.Add(tween);
 
-            return ctv;
+            return tween;
         }
 
         public static CustomFloatTween To(CustomGetter<float> getter, CustomSetter<float> setter, float endValue, float duration, GameObject target)
         {
-            CustomFloatTween ctv;
+            CustomFloatTween tween;
 
             if (FloatTweenPool.Count > 0)
             {
-                ctv = FloatTweenPool.Dequeue();
+                tween = FloatTweenPool.Dequeue();
             }
             else
             {
-                ctv = new CustomFloatTween();
+                tween = new CustomFloatTween();
             }
 
-            ctv.CustomInit(getter, setter, endValue, duration, target);
+            tween.CustomInit(getter, setter, endValue, duration, target);
 
-            RuningFloatTweens.Add(ctv);
+            RuningFloatTweens.Add(tween);
 
-            return ctv;
+            return tween;
         }
 
         public static void Update()
